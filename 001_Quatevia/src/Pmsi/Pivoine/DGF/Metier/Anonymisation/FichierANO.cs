@@ -1,0 +1,9 @@
+namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Anonymisation
+{
+    /// <summary>
+    /// 
+    /// </summary>
+    public class FichierANO
+    {
+    }
+}
