@@ -792,6 +792,8 @@ namespace Quatevia.Lotas.Service
                 var dpaReserve = Convert.ToInt32(ConfigurationManager.AppSettings["DPARESERVE"]);
                 var FinessGeoAvecFichierIn = "";
                 var Ctrlfiness = new Quatevia.ControlFiness.CtrlFinessSrv(ConfigurationManager.AppSettings["RefFiness"]);
+                // The data folder comes from the settings, so that it can point at this machine.
+                var repDataIn = ConfigurationManager.AppSettings["RepDataInHad"];
 
                 foreach (string sfinessGEO  in ListBCAT)
                 {
@@ -800,7 +802,7 @@ namespace Quatevia.Lotas.Service
                     // declared outside the loop.
                     if (Ctrlfiness.RechListFinessParCol(Quatevia.ControlFiness.NomColonne.FINESS_GEO, sfinessGEO).Where(el => el.Had=="O").Count() > 0)
                        {FinessGeoAvecFichierIn = Ctrlfiness.RechListFinessParCol(Quatevia.ControlFiness.NomColonne.FINESS_GEO, sfinessGEO).Where(el => el.Had == "O").Select(f => f.Finesspmsi).ToArray()[0];  }
-                    var files = System.IO.Directory.GetFiles(@"Y:\lotas\datain\had", FinessGeoAvecFichierIn + "*");
+                    var files = System.IO.Directory.GetFiles(repDataIn, FinessGeoAvecFichierIn + "*");
                     // No files, or more than three, triggers a fallback to IdRes, and then to the
                     // geographic code itself.
                     if (files.Count()==0 || files.Count()>3)
@@ -808,8 +810,8 @@ namespace Quatevia.Lotas.Service
                         // ToArray()[0] throws when the lookup returns nothing. The catch below
                         // then ends the whole run.
                         FinessGeoAvecFichierIn = Ctrlfiness.RechListFinessParCol(Quatevia.ControlFiness.NomColonne.FINESS_GEO, sfinessGEO).Select(f => f.IdRes).ToArray()[0];
-                        files = System.IO.Directory.GetFiles(@"Y:\lotas\datain\had", FinessGeoAvecFichierIn + "*");
-                        if (files.Count()==0) { files= System.IO.Directory.GetFiles(@"Y:\lotas\datain\had", sfinessGEO + "*"); }
+                        files = System.IO.Directory.GetFiles(repDataIn, FinessGeoAvecFichierIn + "*");
+                        if (files.Count()==0) { files= System.IO.Directory.GetFiles(repDataIn, sfinessGEO + "*"); }
                     }
 
                     if (files.Count() > 0)

@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using Quatevia.Lotas.Domaine;
 using QUATEVIA.UtilsLoTas;
 using System.Collections.Generic;
-using Quatevia.LotasBase.Container;
 using Quatevia.LotasBase.Common;
 
 namespace Quatevia.Lotas.Service

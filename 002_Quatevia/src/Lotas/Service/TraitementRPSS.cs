@@ -174,37 +174,37 @@ namespace Quatevia.Lotas.Service
 
                 // tmp2 is emptied and recreated so that files from an earlier run cannot be taken
                 // as results of this one.
-                if (System.IO.Directory.Exists(_repertoiretmp + @"tmp2\"))
+                if (System.IO.Directory.Exists(_repertoiretmp + @"tmp2/"))
                 {
-                    foreach (string file in Directory.GetFiles(_repertoiretmp + @"tmp2\"))
+                    foreach (string file in Directory.GetFiles(_repertoiretmp + @"tmp2/"))
                         File.Delete(file);
 
-                    Directory.Delete(_repertoiretmp + @"tmp2\", true);
+                    Directory.Delete(_repertoiretmp + @"tmp2/", true);
                 }
-                Directory.CreateDirectory(_repertoiretmp + @"tmp2\");
+                Directory.CreateDirectory(_repertoiretmp + @"tmp2/");
                 
                 foreach (string fichierTrouve in fichiersTrouves)
                 {
                     FileInfo fichier = new FileInfo(fichierTrouve);
                     if (fichier.Name.EndsWith(@".rapss"))
                     {
-                        if (System.IO.File.Exists(_repertoiretmp + @"tmp2\" + fichier.Name)) System.IO.File.Delete(_repertoiretmp + @"tmp2\" + fichier.Name);
-                        System.IO.File.Copy(fichierTrouve, _repertoiretmp + @"tmp2\" + fichier.Name);
+                        if (System.IO.File.Exists(_repertoiretmp + @"tmp2/" + fichier.Name)) System.IO.File.Delete(_repertoiretmp + @"tmp2/" + fichier.Name);
+                        System.IO.File.Copy(fichierTrouve, _repertoiretmp + @"tmp2/" + fichier.Name);
                         // The path is stored in settings for later steps. If the archive holds
                         // several files with the same extension, the last one copied wins.
-                        Settings.Default.rapssfile = _repertoiretmp + @"tmp2\" + fichier.Name;
+                        Settings.Default.rapssfile = _repertoiretmp + @"tmp2/" + fichier.Name;
                     }
                     else if (fichier.Name.EndsWith(@".tra"))
                     {
-                        if (System.IO.File.Exists(_repertoiretmp + @"tmp2\" + fichier.Name)) System.IO.File.Delete(_repertoiretmp + @"tmp2\" + fichier.Name);
-                        System.IO.File.Copy(fichierTrouve, _repertoiretmp + @"tmp2\" + fichier.Name);
-                        Settings.Default.trafile = _repertoiretmp + @"tmp2\" + fichier.Name;
+                        if (System.IO.File.Exists(_repertoiretmp + @"tmp2/" + fichier.Name)) System.IO.File.Delete(_repertoiretmp + @"tmp2/" + fichier.Name);
+                        System.IO.File.Copy(fichierTrouve, _repertoiretmp + @"tmp2/" + fichier.Name);
+                        Settings.Default.trafile = _repertoiretmp + @"tmp2/" + fichier.Name;
                     }
                     else if (fichier.Name.EndsWith(@".ano"))
                     {
-                        if (System.IO.File.Exists(_repertoiretmp + @"tmp2\" + fichier.Name)) System.IO.File.Delete(_repertoiretmp + @"tmp2\" + fichier.Name);
-                        System.IO.File.Copy(fichierTrouve, _repertoiretmp + @"tmp2\" + fichier.Name);
-                        Settings.Default.anofile = _repertoiretmp + @"tmp2\" + fichier.Name;
+                        if (System.IO.File.Exists(_repertoiretmp + @"tmp2/" + fichier.Name)) System.IO.File.Delete(_repertoiretmp + @"tmp2/" + fichier.Name);
+                        System.IO.File.Copy(fichierTrouve, _repertoiretmp + @"tmp2/" + fichier.Name);
+                        Settings.Default.anofile = _repertoiretmp + @"tmp2/" + fichier.Name;
                     }
                     else
                     {

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Xml;
-using Quatevia.FinessPeriode.Domaine;
 using Newtonsoft.Json;
 using Quatevia.LotasBase.Domaine;
 using Quatevia.LotasBase.Common;
