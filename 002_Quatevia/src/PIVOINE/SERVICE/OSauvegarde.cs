@@ -43,9 +43,9 @@ namespace Quatevia.PIVOINE.SERVICE
             string sNomFichierBox = sParametres + "." + sNumBox;
 
             // Names take the form prefix.timestamp.in.zip and prefix.timestamp.out.zip, with the
-            // leading backslash kept as part of the name.
-            strNomZipIn = @"\" + sNomFichierBox + ".in.zip";
-            strNomZipOut = @"\" + sNomFichierBox + ".out.zip";
+            // leading separator kept as part of the name.
+            strNomZipIn = @"/" + sNomFichierBox + ".in.zip";
+            strNomZipOut = @"/" + sNomFichierBox + ".out.zip";
 
             strNomFichierBox = sNomFichierBox;
             strPrefixe = sParametres;
@@ -92,11 +92,11 @@ namespace Quatevia.PIVOINE.SERVICE
             {
 
                 QuateviaZipNetLib oZip = new QuateviaZipNetLib();
-                oZip.ZipFileName = strDirSauvegarde + "\\" + strNomZipIn;
+                oZip.ZipFileName = strDirSauvegarde + "/" + strNomZipIn;
                 oZip.OutputFolder = strDirSauvegarde;
 
                 // This must run before Dispose, which deletes both subfolders.
-                foreach (string sFc in Directory.GetFiles(strDirSauvegarde + "\\in"))
+                foreach (string sFc in Directory.GetFiles(strDirSauvegarde + "/in"))
                 {
                     oZip.AddFileToZip(sFc);
                 }
@@ -108,11 +108,11 @@ namespace Quatevia.PIVOINE.SERVICE
 
                 // Files of the out subfolder go to a second archive. AjoutZipOut has already left
                 // out .zip files.
-                foreach (string sFc in Directory.GetFiles(strDirSauvegarde + "\\out"))
+                foreach (string sFc in Directory.GetFiles(strDirSauvegarde + "/out"))
                 {
                     oZipOut.AddFileToZip(sFc);
                 }
-                oZipOut.ZipFileName = strDirSauvegarde + "\\" + strNomZipOut;
+                oZipOut.ZipFileName = strDirSauvegarde + "/" + strNomZipOut;
                 oZipOut.Zip();
 
             }
@@ -132,13 +132,13 @@ namespace Quatevia.PIVOINE.SERVICE
         public void AjoutZipIn(string sFicIn)
         {
             FileInfo oFic = new FileInfo(sFicIn);
-            string strDir = strDirSauvegarde + "\\in";
+            string strDir = strDirSauvegarde + "/in";
             if (!Directory.Exists(strDir))
                 Directory.CreateDirectory(strDir);
 
 
             // File.Copy does not overwrite, so adding two files with the same name throws.
-            File.Copy(sFicIn, strDir + "\\" + strPrefixe + "." + oFic.Name);
+            File.Copy(sFicIn, strDir + "/" + strPrefixe + "." + oFic.Name);
 
         }
 
@@ -151,7 +151,7 @@ namespace Quatevia.PIVOINE.SERVICE
         public void AjoutZipOut(string sFicOut, bool bRenommage)
         {
             FileInfo oFic = new FileInfo(sFicOut);
-            string strDir = strDirSauvegarde + "\\out";
+            string strDir = strDirSauvegarde + "/out";
             if (!Directory.Exists(strDir))
                 Directory.CreateDirectory(strDir);
 
@@ -160,9 +160,9 @@ namespace Quatevia.PIVOINE.SERVICE
             if (oFic.Extension != ".zip")
             {
                 if (bRenommage)
-                    File.Copy(sFicOut, strDir + "\\" + strPrefixe + "." + oFic.Name);
+                    File.Copy(sFicOut, strDir + "/" + strPrefixe + "." + oFic.Name);
                 else
-                    File.Copy(sFicOut, strDir + "\\" + oFic.Name);
+                    File.Copy(sFicOut, strDir + "/" + oFic.Name);
             }
 
         }
@@ -182,22 +182,22 @@ namespace Quatevia.PIVOINE.SERVICE
             // Only top-level files are removed, and Directory.Delete is not recursive, so it
             // throws if a subfolder exists. The zip archives in the root are kept. After this call
             // MajParam must run again before any other method.
-            if (Directory.Exists(strDirSauvegarde + "\\out"))
+            if (Directory.Exists(strDirSauvegarde + "/out"))
             {
-                foreach (string sFcTmp in Directory.GetFiles(strDirSauvegarde + "\\out"))
+                foreach (string sFcTmp in Directory.GetFiles(strDirSauvegarde + "/out"))
                 {
                     File.Delete(sFcTmp);
                 }
-                Directory.Delete(strDirSauvegarde + "\\out");
+                Directory.Delete(strDirSauvegarde + "/out");
             }
 
-            if (Directory.Exists(strDirSauvegarde + "\\in"))
+            if (Directory.Exists(strDirSauvegarde + "/in"))
             {
-                foreach (string sFcTmp in Directory.GetFiles(strDirSauvegarde + "\\in"))
+                foreach (string sFcTmp in Directory.GetFiles(strDirSauvegarde + "/in"))
                 {
                     File.Delete(sFcTmp);
                 }
-                Directory.Delete(strDirSauvegarde + "\\in");
+                Directory.Delete(strDirSauvegarde + "/in");
             }
 
             strDirSauvegarde = null;

@@ -9,7 +9,6 @@ using Quatevia.PIVOINE.COMMON;
 using Quatevia.Pmsi.Pivoine.DGF.Metier;
 using Quatevia.Pmsi.Pivoine.DGF.Metier.Formats;
 using Quatevia.Pmsi.PivoineOQN.Metier;
-using Quatevia.Pmsi.PivoineOQN.Metier.ControlRPS;
 using Quatevia.Pmsi.PivoineOQN.Metier.Formats;
 
 namespace Quatevia.PIVOINE.SERVICE
@@ -206,8 +205,8 @@ namespace Quatevia.PIVOINE.SERVICE
 
                 PivoineManager.trace("debut anonymiser");
 
-                // This method traces the anonymisation step but does not call AnonymisationRPS, so
-                // the STA export reads an existing anonymised file.
+                AnonymisationRPS.Anonymiser();
+
                 PivoineManager.trace("fin anonymiser");
                 PivoineManager.trace("debut sta");
 

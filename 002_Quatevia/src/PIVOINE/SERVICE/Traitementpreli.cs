@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Quatevia.PIVOINE.METIER;
 using QUATEVIA.API.PP.UTILS;
 using System.IO;
 using System.Collections;

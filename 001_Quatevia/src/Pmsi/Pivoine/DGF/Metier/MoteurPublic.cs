@@ -592,7 +592,7 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier
         }
 
         /// <summary>
-        /// This builds every working path under Rep.Travail, each one ending with a backslash, and
+        /// This builds every working path under Rep.Travail, each one ending with a separator, and
         /// creates any folder that is missing. Rep.Sauvegarde is created here but its path is not
         /// built here, so it must already be set. Rep.Bd gets a path but no folder is created for
         /// it. Any exception is shown to the user and turned into a false result.
@@ -601,18 +601,18 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier
         {
             try
             {
-                Rep.Wks = Rep.Travail + @"\" + "wks" + @"\";
-                Rep.WksSauvIn = Rep.Travail + @"\" + "wks" + @"\" + "sauvin" + @"\";
-                Rep.WksSauvOut = Rep.Travail + @"\" + "wks" + @"\" + "sauvout" + @"\";
-                Rep.WksTmp = Rep.Travail + @"\" + "wks" + @"\" + "tmp" + @"\";
-                Rep.Log = Rep.Travail + @"\" + "log" + @"\";
+                Rep.Wks = Rep.Travail + @"/" + "wks" + @"/";
+                Rep.WksSauvIn = Rep.Travail + @"/" + "wks" + @"/" + "sauvin" + @"/";
+                Rep.WksSauvOut = Rep.Travail + @"/" + "wks" + @"/" + "sauvout" + @"/";
+                Rep.WksTmp = Rep.Travail + @"/" + "wks" + @"/" + "tmp" + @"/";
+                Rep.Log = Rep.Travail + @"/" + "log" + @"/";
 
-                Rep.Export = Rep.Travail + @"\" + "export" + @"\";
+                Rep.Export = Rep.Travail + @"/" + "export" + @"/";
 
-                Rep.Ref = Rep.Travail + @"\" + "ref" + @"\";
-                Rep.Sys = Rep.Travail + @"\" + "sys" + @"\";
+                Rep.Ref = Rep.Travail + @"/" + "ref" + @"/";
+                Rep.Sys = Rep.Travail + @"/" + "sys" + @"/";
 
-                Rep.Bd = Rep.Travail + @"\" + "bd" + @"\";
+                Rep.Bd = Rep.Travail + @"/" + "bd" + @"/";
 
                 // On vérifie si le répertoire Travail n'existe pas //
                 if (!System.IO.Directory.Exists(Rep.Travail))
@@ -679,11 +679,11 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier
                 // in Rep.Ref do not survive a new start. Only the top level is read, so subfolders
                 // are not copied. If the startup "ref" folder is missing, the call throws and the
                 // method returns false.
-                String[] TFileToDelete = System.IO.Directory.GetFiles(Rep.Demarrage + @"\" + "ref");
+                String[] TFileToDelete = System.IO.Directory.GetFiles(Rep.Demarrage + @"/" + "ref");
                 foreach (string FicPath in TFileToDelete)
                 {
                     System.IO.FileInfo MonFichier = new System.IO.FileInfo(FicPath);
-                    // Rep.Ref already ends with a backslash, so the file name is simply appended
+                    // Rep.Ref already ends with a separator, so the file name is simply appended
                     // to it.
                     System.IO.File.Copy(MonFichier.FullName, Rep.Ref + MonFichier.Name, true);
                 }

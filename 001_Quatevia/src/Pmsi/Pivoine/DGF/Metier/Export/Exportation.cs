@@ -80,7 +80,7 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Export
                 this.mtArchiveEPOP.DatafileName = "data.zip";
 
                 //Création ou vidage du répertoire temporaire.
-                string sRepTemp = Rep.Wks + "temp\\";
+                string sRepTemp = Rep.Wks + "temp/";
                 // The temporary directory is created on first use and emptied on later runs, so
                 // files left from an earlier run do not carry over.
                 if (!Directory.Exists(sRepTemp))

@@ -1,5 +1,4 @@
 using System;
-using Quatevia.Pmsi.Pivoine.Metier;
 using Quatevia.Pmsi.PivoineOQN.Metier;
 using UtilPOP;
 using System.Windows.Forms;
