@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using QUATEVIA.API.PP.Commun.Utils;
 
 namespace GestionArchivePop
 {
@@ -45,12 +46,10 @@ namespace GestionArchivePop
             string data = Path.Combine(RepertoireTemporaire, DatafileName);
             try
             {
-                using (FileStream fs = new FileStream(data, FileMode.Create))
-                using (ZipArchive zip = new ZipArchive(fs, ZipArchiveMode.Create))
-                {
-                    foreach (string fichier in _fichiers)
-                        zip.CreateEntryFromFile(fichier, Path.GetFileName(fichier));
-                }
+                QuateviaZipNetLib donnees = new QuateviaZipNetLib();
+                donnees.ZipFileName = data;
+                _fichiers.ForEach(donnees.AddFileToZip);
+                donnees.Zip();
 
                 StringBuilder description = new StringBuilder();
                 description.AppendLine("[Archive]");

@@ -1,5 +1,3 @@
-using System.Collections;
-
 namespace Quatevia.Pmsi.PivoineOQN.Metier.Formats
 {
     /// <summary>
@@ -22,15 +20,11 @@ namespace Quatevia.Pmsi.PivoineOQN.Metier.Formats
         /// </summary>
         public ERRRAA(fmtRAA raa, string code, string libelle, string valeur, string type)
         {
-            Hashtable libellesTypeErreur = new Hashtable();
-            libellesTypeErreur["1"] = "Non Bloquant";
-            libellesTypeErreur["2"] = "Bloquant";
-            libellesTypeErreur["3"] = "Non Chainé";
             ObjetErreur = raa;
             ErrCod = code;
             LibelleErr = libelle;
             ValeurErr = valeur;
-            TypeErreur = libellesTypeErreur[type].ToString();
+            TypeErreur = ERRRPS.LibelleType(type);
         }
 
         public ERRRAA(fmtRAA raa, string code, string libelle, string valeur, string type, string categorie)

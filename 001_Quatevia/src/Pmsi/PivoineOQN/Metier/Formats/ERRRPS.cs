@@ -22,15 +22,23 @@ namespace Quatevia.Pmsi.PivoineOQN.Metier.Formats
         /// </summary>
         public ERRRPS(fmtRPS rps, string code, string libelle, string valeur, string type)
         {
-            Hashtable libellesTypeErreur = new Hashtable();
-            libellesTypeErreur["1"] = "Non Bloquant";
-            libellesTypeErreur["2"] = "Bloquant";
-            libellesTypeErreur["3"] = "Non Chainé";
             ObjetErreur = rps;
             ErrCod = code;
             LibelleErr = libelle;
             ValeurErr = valeur;
-            TypeErreur = libellesTypeErreur[type].ToString();
+            TypeErreur = LibelleType(type);
+        }
+
+        /// <summary>
+        /// The label of a type code, as ErrANO_HOSP gives it; an unknown code throws.
+        /// </summary>
+        internal static string LibelleType(string type)
+        {
+            Hashtable libellesTypeErreur = new Hashtable();
+            libellesTypeErreur["1"] = "Non Bloquant";
+            libellesTypeErreur["2"] = "Bloquant";
+            libellesTypeErreur["3"] = "Non Chainé";
+            return libellesTypeErreur[type].ToString();
         }
 
         public ERRRPS(fmtRPS rps, string code, string libelle, string valeur, string type, string categorie)
