@@ -101,7 +101,8 @@ namespace Tests.Lotas
 
             string archives0 = DonneesHad.DossierTemporaire();
             jeu.Archiver(archives0, 2018, 0, "20190101120000");
-            string liste = Path.Combine(Path.GetFullPath(Quatevia.Outils.ParamRep.Properties.Settings.Default.RepertoireTravail), Quatevia.FinessPeriode.Periode0.FICHIER);
+            // The list is read in the working folder beside the program, whatever the current folder.
+            string liste = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Quatevia.Outils.ParamRep.Properties.Settings.Default.RepertoireTravail, Quatevia.FinessPeriode.Periode0.FICHIER);
             Directory.CreateDirectory(Path.GetDirectoryName(liste));
             File.WriteAllText(liste, DonneesHad.Finess + Environment.NewLine);
             try
@@ -153,6 +154,11 @@ namespace Tests.Lotas
             string autreTmp = Path.Combine(travail, "autre");
             Assert.True(traitement.DezipperFichier(zip, autreTmp));
             Assert.True(File.Exists(Path.Combine(autreTmp, DonneesHad.Finess + ".2018.12.rapss")));
+            // A second extraction into the same folder keeps no file of the first.
+            DonneesHad.Jeu().Archiver(archives, 2018, 11, "20181210120000");
+            Assert.True(traitement.DezipperFichier(Directory.GetFiles(archives, "*.11.*.out.zip")[0], autreTmp));
+            Assert.Equal(new[] { DonneesHad.Finess + ".2018.11.ano", DonneesHad.Finess + ".2018.11.rapss", DonneesHad.Finess + ".2018.11.tra", "lisezmoi.txt" },
+                Directory.GetFiles(autreTmp).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
             Assert.False(traitement.DezipperFichier(zip + ".absent"));
         }
 

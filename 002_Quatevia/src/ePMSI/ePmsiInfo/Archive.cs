@@ -17,13 +17,16 @@ namespace Quatevia.ePMSI.ePmsiInfo
         public string RepertoireTmp { get; set; }
 
         /// <summary>
-        /// Extracts the zip into RepertoireTmp, replacing the files already there. True on success.
+        /// Extracts the zip into RepertoireTmp, whose top level then holds only the zip's files.
+        /// True on success.
         /// </summary>
         public bool DezipperFichier(string zip)
         {
             if (!File.Exists(zip))
                 return false;
             Directory.CreateDirectory(RepertoireTmp);
+            foreach (string ancien in Directory.GetFiles(RepertoireTmp))
+                File.Delete(ancien);
             using (ZipArchive archive = ZipFile.OpenRead(zip))
             {
                 foreach (ZipArchiveEntry entree in archive.Entries)
