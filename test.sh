@@ -6,7 +6,7 @@ dotnet build Tests/Tests.csproj -nologo -v q
 runner=$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe | head -n 1)
 cd Tests/bin/Debug
 set +e
-MONO_IOMAP=all xvfb-run -a mono "$runner" Tests.dll -noshadow | tee /tmp/xunit.$$.log | grep -v '^[0-9A-Z]\{9\};'
+MONO_IOMAP=all xvfb-run -a mono "$runner" Tests.dll -noshadow | tee /tmp/xunit.$$.log | grep -v -e '^[0-9A-Z]\{9\};' -e '^==> '
 rc=${PIPESTATUS[0]}
 set -e
 summary=$(grep -E 'Total: [0-9]+' /tmp/xunit.$$.log | tail -n 1)

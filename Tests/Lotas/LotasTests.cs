@@ -54,6 +54,7 @@ namespace Tests.Lotas
             var lignes = File.ReadAllLines(racine + ".txt");
             Assert.Equal(13, lignes.Length);
             Assert.Equal(10, lignes.Count(l => l.Split('\t')[1] == "P"));
+            Assert.All(lignes, l => Assert.Equal(14, l.Split('\t').Length));
             Assert.Contains(lignes, l => l.Contains("\tADME1\tOBSTE\t"));
 
             var json = JObject.Parse(File.ReadAllText(racine + ".json"));
@@ -134,7 +135,10 @@ namespace Tests.Lotas
             File.WriteAllLines(Path.Combine(contenu, "a.rapss"), jeu.Rapss);
             File.WriteAllLines(Path.Combine(contenu, "a.ano"), jeu.Ano);
             System.IO.Compression.ZipFile.CreateFromDirectory(contenu, Path.Combine(archives2, DonneesHad.Finess + ".2018.12.20190110120000.out.zip"));
-            Assert.False(Traitement(archives2, travail).TraitementFichierRsaToLotas(DonneesHad.Finess, 2018, 12, ""));
+            var incomplete = Traitement(archives2, travail);
+            // A file of an earlier run does not stand in for the .tra that the archive lacks.
+            LotasSettings.Default.trafile = Path.Combine(contenu, "a.rapss");
+            Assert.False(incomplete.TraitementFichierRsaToLotas(DonneesHad.Finess, 2018, 12, ""));
         }
 
         [Fact]
@@ -178,7 +182,10 @@ namespace Tests.Lotas
             var lignes = File.ReadAllLines(resultat);
             File.Delete(resultat);
             Assert.Contains(DonneesHad.Finess + ";19;12", lignes);
-            Assert.Contains("010005379;0;0", lignes);
+            // A facility missing from the referential is looked for under its own code, not under
+            // the files of the facility before it.
+            Assert.Contains("==> 010005379 non présent dans les fichiers;", lignes);
+            Assert.DoesNotContain(lignes, l => l.StartsWith("010005379;"));
         }
 
         [Fact]
@@ -210,6 +217,11 @@ namespace Tests.Lotas
 
             var tout = new StratesHAD(lof).GetEchantillon(40);
             Assert.Equal(16, tout.Count);
+
+            // Each object draws from its own stays, whatever is built after it.
+            var premiere = new StratesHAD(lof, 0.25);
+            new StratesHAD(Enumerable.Range(0, 6).Select(i => new TraAno { NoSejour = "T" + i, OBSTE = i < 2 }), 0.5);
+            Assert.All(premiere.GetEchantillon(4), t => Assert.StartsWith("S", t.NoSejour));
         }
 
         [Fact]

@@ -111,13 +111,14 @@ namespace Quatevia.Lotas.Service
                 var ano_avc = from a in ano
                               join b in avc_maj_sta on a.NumSequencielSejour equals b.NumSequencielSejour
                               where a.DateEntreeSejour >= DATE_MIN_EXTRACT && a.DateSortieSejour <= DATE_MAX_EXTRACT
-                              select new { a.NumSequencielSejour, a.DateEntreeSejour, a.DateSortieSejour, b.a.List_RHS, b.a.RHS1_sign, b.a.DateSortie, b.a };
+                              select new { a.NumSequencielSejour, a.DateEntreeSejour, a.DateSortieSejour, a.NumPatient, b.a.List_RHS, b.a.RHS1_sign, b.a.DateSortie, b.a };
 
                 var sejours_avc = from a in ano_avc
                                   join b in sha on a.NumSequencielSejour equals b.NumSequencielSejour
                                   select new InfosSejourSSR
                                   {
                                       NumSequencielSejour = a.NumSequencielSejour,
+                                      NumAnonyme = a.NumPatient,
                                       DateEntree = a.DateEntreeSejour,
                                       DateSortie = a.DateSortie,
                                       Destination = b.Destination,
@@ -213,6 +214,7 @@ namespace Quatevia.Lotas.Service
                     o.DepSortieRelation = System.Convert.ToInt32(stadata.RHS3_relation);
                     o.NumSequencielSejour = sejour.NumSequencielSejour;
                     o.NumSequencielRHS = sejour.NumSequencielRHS;
+                    o.NumAnonyme = sejour.NumAnonyme;
                     // Matches the TRA row on both the stay number and the RHS number. With no
                     // match, NumSejour and NumAdministration keep their defaults, and with several
                     // matches the first one wins.

@@ -223,11 +223,12 @@ namespace Quatevia.Lotas.Service
                 swResult = new StreamWriter("resultat_TestRecupererEchantillon " + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss-fff") + ".txt", false, Encoding.Default);
 
                 string[] listFiness = "170780050;170023279".Split(';');
-                string ffiness = string.Empty;
-                string sfiness_geo_ref = string.Empty;
                 Quatevia.ControlFiness.CtrlFinessSrv ctrlFinessSrv = new CtrlFinessSrv(System.Configuration.ConfigurationManager.AppSettings["RefFiness"]);
                 foreach (string sfinessGeo in listFiness)
                 {
+                    // Found again for each establishment: none keeps the codes of the one before.
+                    string ffiness = string.Empty;
+                    string sfiness_geo_ref = string.Empty;
                     if (sfinessGeo == "750712184" || sfinessGeo == "690781810" || sfinessGeo == "130786049") continue;
                     if (ctrlFinessSrv.RechListFinessParCol(NomColonne.N_Finess
                         , sfinessGeo).Where(el => el.Mco == "O").Select(f => f.Finesspmsi).Count() > 0)
@@ -287,7 +288,7 @@ namespace Quatevia.Lotas.Service
                                 .Select(lignersa => Rsa225.ParseLigneRSA(sfiness_geo_ref, lignersa)).OfType<Rsa225>().ToArray();
 
                             var listAno = File.ReadAllLines(Properties.Settings.Default.fichierANO, Encoding.Default)
-                                .Select(o => Ano.ParseLigneANO(o)).ToArray();
+                                .Select(o => Ano.ParseLigneANO(o)).OfType<Ano>().ToArray();
 
                             var query = listRsa225
                                 .Join(listAno, r => r.IndexRSA, a => a.IndexRSA, (r, a) => r)

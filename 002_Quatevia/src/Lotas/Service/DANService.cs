@@ -61,7 +61,7 @@ namespace Quatevia.Lotas.Service
                 Rsa225[] rsa225s = File.ReadAllLines(Settings.Default.fichierRSA,Encoding.Default).Select(lignersa => Rsa225.ParseLigneRSA(lignersa)).OfType<Rsa225>().ToArray();
                 // Only ANO lines whose return code is "000000000" are kept, so the stays of all
                 // other lines drop out at the join below.
-                Ano[] anos = File.ReadAllLines(Settings.Default.fichierANO,Encoding.Default).Select(o => Ano.ParseLigneANO(o)).Where(ano => ano.CodeRetour == "000000000").ToArray();
+                Ano[] anos = File.ReadAllLines(Settings.Default.fichierANO,Encoding.Default).Select(o => Ano.ParseLigneANO(o)).OfType<Ano>().Where(ano => ano.CodeRetour == "000000000").ToArray();
                 // Splitting on the characters of NewLine separates on '\r' and '\n' individually,
                 // so CRLF text yields an empty entry between lines. OfType removes any null those
                 // entries parse to.
@@ -249,6 +249,7 @@ namespace Quatevia.Lotas.Service
         /// </summary>
         public void TestRecupererEchantillon()
         {
+            StreamWriter sw = null;
             try
             {
 
@@ -256,7 +257,7 @@ namespace Quatevia.Lotas.Service
                 int echReserve = Convert.ToInt32(ConfigurationManager.AppSettings["DANRESERVE"]);
 
                 // With append set to false, each run replaces the report file.
-                StreamWriter sw = new StreamWriter("P:\\API\\pole pmsi\\LOTAS\\2018\\MCO\\DAN\\resultat2.txt", false, Encoding.Default);
+                sw = new StreamWriter("P:\\API\\pole pmsi\\LOTAS\\2018\\MCO\\DAN\\resultat2.txt", false, Encoding.Default);
 
 
 
@@ -293,7 +294,7 @@ namespace Quatevia.Lotas.Service
                         if (fichierRSACree & fichierANOCree)
                         {
                             Rsa225[] rsa225s = File.ReadAllLines(Settings.Default.fichierRSA, Encoding.Default).Select(lignersa => Rsa225.ParseLigneRSA(lignersa)).OfType<Rsa225>().ToArray();
-                            Ano[] anos = File.ReadAllLines(Settings.Default.fichierANO, Encoding.Default).Select(o => Ano.ParseLigneANO(o)).Where(ano => ano.CodeRetour == "000000000").ToArray();
+                            Ano[] anos = File.ReadAllLines(Settings.Default.fichierANO, Encoding.Default).Select(o => Ano.ParseLigneANO(o)).OfType<Ano>().Where(ano => ano.CodeRetour == "000000000").ToArray();
    
                             var joinedRsaAno = rsa225s
                                     .Join(
@@ -329,14 +330,16 @@ namespace Quatevia.Lotas.Service
                     }
                 }
 
-                // Close flushes the lines still buffered in the writer.
-                sw.Close();
-
             }
             catch (Exception ex)
             {
                 new LotasException(ex.Message, ex.StackTrace, ex, (new System.Diagnostics.StackFrame()).GetMethod().Name);
                 throw ex;
+            }
+            finally
+            {
+                // Close flushes the lines still buffered in the writer, on every path.
+                if (sw != null) sw.Close();
             }
 
         }

@@ -34,6 +34,9 @@ namespace Quatevia.Lotas.Service
                 // Convert.ToInt32 turns into 0, so an empty sample is drawn.
                 var dpaPrincipal = Convert.ToInt32(ConfigurationManager.AppSettings["DPAPRINCIPAL"]);
                 var dpaReserve = Convert.ToInt32(ConfigurationManager.AppSettings["DPARESERVE"]);
+                // The window of the stays drawn, which the JSON header reports.
+                DateDebut = DateTime.ParseExact("01/02/2018", UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER);
+                DateFin = DateTime.ParseExact("30/11/2018", UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER);
 
                 // Lines that Tra.Parse cannot turn into a Tra are dropped by OfType, so a
                 // malformed line silently removes a row instead of failing.
@@ -94,7 +97,7 @@ namespace Quatevia.Lotas.Service
                                     )
                                  ).Count() == 0)
                     {
-                        if (item.DateEntreeSejour >= DateTime.ParseExact("01/02/2018", UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER))
+                        if (item.DateEntreeSejour >= DateDebut)
                             lstSeqClasstodelete.Add(item.NoSejour);
                     }
                 }
@@ -102,7 +105,7 @@ namespace Quatevia.Lotas.Service
                 // A valid stay has a CodeRetour of exactly nine zeros, an entry on or after
                 // 01/02/2018, an exit on or before 30/11/2018, and a DureeSejour of at least 8.
                 // The comparison is exact and case-sensitive, so padded or shorter codes fail.
-                var tras_anos_valides = tras_anos.Where(c => c.CodeRetour == "000000000" && c.DateEntreeSejour >= DateTime.ParseExact("01/02/2018", UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER) && c.DateSortieSejour <= DateTime.ParseExact("30/11/2018", UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER) && c.DureeSejour >= 8).ToArray();
+                var tras_anos_valides = tras_anos.Where(c => c.CodeRetour == "000000000" && c.DateEntreeSejour >= DateDebut && c.DateSortieSejour <= DateFin && c.DureeSejour >= 8).ToArray();
                 #endregion
 
                 #region Traitements pour les dossiers OBSTE, SP et EHPA
@@ -797,19 +800,18 @@ namespace Quatevia.Lotas.Service
 
                 foreach (string sfinessGEO  in ListBCAT)
                 {
-                    // Establishments flagged Had "O" are looked up by their PMSI code. Otherwise
-                    // the name from the previous loop pass is reused, since the variable is
-                    // declared outside the loop.
+                    // Establishments flagged Had "O" are looked up by their PMSI code, the others
+                    // by their own geographic code.
                     if (Ctrlfiness.RechListFinessParCol(Quatevia.ControlFiness.NomColonne.FINESS_GEO, sfinessGEO).Where(el => el.Had=="O").Count() > 0)
                        {FinessGeoAvecFichierIn = Ctrlfiness.RechListFinessParCol(Quatevia.ControlFiness.NomColonne.FINESS_GEO, sfinessGEO).Where(el => el.Had == "O").Select(f => f.Finesspmsi).ToArray()[0];  }
+                    else FinessGeoAvecFichierIn = sfinessGEO;
                     var files = System.IO.Directory.GetFiles(repDataIn, FinessGeoAvecFichierIn + "*");
                     // No files, or more than three, triggers a fallback to IdRes, and then to the
                     // geographic code itself.
                     if (files.Count()==0 || files.Count()>3)
                     {
-                        // ToArray()[0] throws when the lookup returns nothing. The catch below
-                        // then ends the whole run.
-                        FinessGeoAvecFichierIn = Ctrlfiness.RechListFinessParCol(Quatevia.ControlFiness.NomColonne.FINESS_GEO, sfinessGEO).Select(f => f.IdRes).ToArray()[0];
+                        // An establishment missing from the referential keeps its geographic code.
+                        FinessGeoAvecFichierIn = Ctrlfiness.RechListFinessParCol(Quatevia.ControlFiness.NomColonne.FINESS_GEO, sfinessGEO).Select(f => f.IdRes).FirstOrDefault() ?? sfinessGEO;
                         files = System.IO.Directory.GetFiles(repDataIn, FinessGeoAvecFichierIn + "*");
                         if (files.Count()==0) { files= System.IO.Directory.GetFiles(repDataIn, sfinessGEO + "*"); }
                     }
@@ -1192,12 +1194,15 @@ namespace Quatevia.Lotas.Service
 
                 }
 
-                // The writer is closed only on success. An exception leaves the file unflushed.
-                sw.Close();
             }
             catch (Exception ex)
             {
                 throw new Exception(ex.Message, ex.InnerException);
+            }
+            finally
+            {
+                // Closed on every path, so the lines written before an error are kept.
+                sw.Close();
             }
 
         }

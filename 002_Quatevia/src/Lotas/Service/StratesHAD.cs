@@ -15,17 +15,15 @@ namespace Quatevia.Lotas.Service
     {
         #region membres
         /// <summary>
-        /// These lists are static, so they are shared by every instance. Building a new StratesHAD
-        /// replaces them for any instance still in use, and an empty input leaves the previous
-        /// lists in place.
+        /// The strata of this instance; an empty input leaves them empty.
         /// </summary>
-        private static List<TraAno> _lof_Obste = new List<TraAno>();
-        private static List<TraAno> _lof_Autre = new List<TraAno>();
+        private List<TraAno> _lof_Obste = new List<TraAno>();
+        private List<TraAno> _lof_Autre = new List<TraAno>();
         /// <summary>
         /// The two strata ordered by size, largest first, as they were at construction. The
         /// leftover draw fills from the larger one first.
         /// </summary>
-        private static List<List<TraAno>> _ord_lof = new List<List<TraAno>>();
+        private List<List<TraAno>> _ord_lof = new List<List<TraAno>>();
         #endregion
 
         private double _part_Obste;

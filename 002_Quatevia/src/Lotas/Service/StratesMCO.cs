@@ -136,11 +136,12 @@ namespace Quatevia.Lotas.Service
             // TAS gets the wanted count and the stratum size, and its result is read as a list of
             // indexes into the stratum.
             List<int> lnof_tas = UtilsLoTas.TAS(taille_echan, lof.Count).ToList();
-            // When as many indexes come back as the stratum holds, the whole stratum is taken. In
-            // that case it is not removed from the list.
+            // When as many indexes come back as the stratum holds, the whole stratum is taken and
+            // emptied, so that a later draw cannot pick its stays again.
             if (lnof_tas.Count == lof.Count)
             {
                 ltas.AddRange(lof);
+                lof.Clear();
             }
             else
             {

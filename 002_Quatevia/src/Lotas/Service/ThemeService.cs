@@ -16,6 +16,7 @@ namespace Quatevia.Lotas.Service
     {
         public string TypeListe { get; set; }
         public DateTime DateDebut { get; set; }
+        public DateTime DateFin { get; set; }
 
         /// <summary>
         /// Draw counter shared across calls. It is never reset here, so reserve numbers continue on

@@ -54,7 +54,7 @@ namespace Quatevia.Lotas.Service
             }
             catch (Exception ex)
             {
-				new Exception("Signature non concordante", ex.InnerException);
+				new LotasException("Signature non concordante", ex.StackTrace, ex, "VerifSignature");
                 return null;
             }
         }
@@ -67,7 +67,7 @@ namespace Quatevia.Lotas.Service
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message,ex.InnerException);
+                new LotasException(ex.Message, ex.StackTrace, ex, "DezipperFichier-" + nomfichier);
                 return false;
             }
         }
@@ -85,7 +85,7 @@ namespace Quatevia.Lotas.Service
 			}
 			catch (Exception ex)
 			{
-				new Exception(ex.Message, ex.InnerException);
+				new LotasException(ex.Message, ex.StackTrace, ex, "DezipperFichier-" + nomfichier);
 				return false;
 			}
 			finally
@@ -182,7 +182,9 @@ namespace Quatevia.Lotas.Service
                     Directory.Delete(_repertoiretmp + @"tmp2/", true);
                 }
                 Directory.CreateDirectory(_repertoiretmp + @"tmp2/");
-                
+                // Only this archive's files may be taken: the paths of an earlier run are dropped.
+                Settings.Default.rapssfile = Settings.Default.trafile = Settings.Default.anofile = string.Empty;
+
                 foreach (string fichierTrouve in fichiersTrouves)
                 {
                     FileInfo fichier = new FileInfo(fichierTrouve);
@@ -216,9 +218,8 @@ namespace Quatevia.Lotas.Service
                 
                 LogManager.trace("Fin du traitement des fichier Rsa pour Lotas");
 
-                // The settings may still hold paths from an earlier run, so an extension missing
-                // from this archive would not make this return false if that old file still
-                // exists.
+                // An extension missing from this archive leaves its setting empty, so the result is
+                // false.
                 return System.IO.File.Exists(Settings.Default.rapssfile) && System.IO.File.Exists(Settings.Default.trafile) && System.IO.File.Exists(Settings.Default.anofile);
             }
             catch (Exception e)

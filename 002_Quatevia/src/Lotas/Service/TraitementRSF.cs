@@ -161,10 +161,9 @@ namespace Quatevia.Lotas.Service
 
                 string ret = string.Empty;
                 string[] archives = Directory.GetFiles(this._repertoiresauvegardeArchive, "*.out.zip");
-                // Keeps distinct 9-character facility codes taken from archive names for year 2017
-                // and the requested period. The ^ and $ anchors belong to different alternatives,
-                // so the first branch matches only a name prefix.
-                List<string> l_finess = archives.Where(o => Regex.IsMatch(o.Replace(this._repertoiresauvegardeArchive, "").Replace("\\","").ToUpper(), "^(\\d{2}|[2][AB])\\d{7}|\\d{6}[1][ABCD].2017." + Periode + ".\\d{14}.OUT.ZIP$")).Select(o => o.Replace(this._repertoiresauvegardeArchive, "").Replace("\\", "").ToUpper().Substring(0, 9)).Distinct().ToList();
+                // Keeps distinct 9-character facility codes taken from archive names for the year
+                // and the requested period. Both forms of code share the anchors.
+                List<string> l_finess = archives.Where(o => Regex.IsMatch(o.Replace(this._repertoiresauvegardeArchive, "").Replace("\\","").ToUpper(), "^((\\d{2}|[2][AB])\\d{7}|\\d{6}[1][ABCD])." + Annee + "." + Periode + ".\\d{14}.OUT.ZIP$")).Select(o => o.Replace(this._repertoiresauvegardeArchive, "").Replace("\\", "").ToUpper().Substring(0, 9)).Distinct().ToList();
                 foreach (var finess in l_finess)
                 {
                     ret = imp_.RecupereFichierValiderEPmsi(finess, Annee, Periode, this.StatutEtablissement, "mco", this._repertoiresauvegardeArchive);
@@ -191,19 +190,18 @@ namespace Quatevia.Lotas.Service
                     }
                 }
 
-                // Cas de basculement sur période 0
+                // Cas de basculement sur période 0: each facility that has a period-0 archive of
+                // the year and none for the period falls back on it. Stays already found stay in
+                // lof_ret and are unzipped together with the period-0 ones.
                 Periode0 period0 = new Periode0();
-                // Only the last facility's result decides the fallback. Stays already found stay
-                // in lof_ret and are unzipped together with any period-0 ones.
-                if (string.IsNullOrEmpty(ret) || ret.StartsWith("Erreur:"))
+                List<string> l_finess0 = archives.Where(o => Regex.IsMatch(o.Replace(this._repertoiresauvegardeArchive, "").Replace("\\", "").ToUpper(), "^(\\d{2}|[2][AB])\\d{7}." + Annee + ".0.\\d{14}.OUT.ZIP$")).Select(o => o.Replace(this._repertoiresauvegardeArchive, "").Replace("\\", "").ToUpper().Substring(0, 9)).Distinct().Where(a=> lof_ret.Find(delegate(string el) { return Path.GetFileName(el).ToUpper().StartsWith(a + "."); }) == null).ToList();
+                if (l_finess0.Count > 0)
                 {
-                    if (period0.AutorisationPeriode0(this.Finess + ";" + "2017", Quatevia.Outils.ParamRep.Properties.Settings.Default.RepertoireTravail)) {
-                        // After the fallback, Periode is 0, so the returned value tells the caller
-                        // the draw used period 0.
-                        Periode = 0;
-                        // The filter compares facility codes with the full archive names in
-                        // lof_ret, so it never matches and excludes nothing.
-                        foreach (var finess in archives.Where(o => Regex.IsMatch(o.Replace(this._repertoiresauvegardeArchive, "").Replace("\\", "").ToUpper(), "^(\\d{2}|[2][AB])\\d{7}.2017.0.\\d{14}.OUT.ZIP$")).Select(o => o.Replace(this._repertoiresauvegardeArchive, "").Replace("\\", "").ToUpper().Substring(0, 9)).Distinct().Where(a=> lof_ret.Find(delegate(string el) { return el.Equals(a); }) == null))
+                    if (period0.AutorisationPeriode0(this.Finess + ";" + Annee, Quatevia.Outils.ParamRep.Properties.Settings.Default.RepertoireTravail)) {
+                        // The returned value tells the caller the draw used period 0 when no
+                        // facility had an archive for the period.
+                        if (lof_ret.Count == 0) Periode = 0;
+                        foreach (var finess in l_finess0)
                         {
                             ret = imp_.RecupereFichierValiderEPmsi(finess, Annee, 0, this.StatutEtablissement, "mco", this._repertoiresauvegardeArchive);
                             if (ret.StartsWith("Erreur:"))

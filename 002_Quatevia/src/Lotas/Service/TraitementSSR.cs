@@ -196,6 +196,8 @@ namespace Quatevia.Lotas.Service
                 }
 
                 Directory.CreateDirectory(_repertoiretmp + "tmp\\");
+                // Only this package's files may be taken: the paths of an earlier run are dropped.
+                Quatevia.Lotas.Service.Properties.Settings.Default.fichierrha = Quatevia.Lotas.Service.Properties.Settings.Default.fichiertra = Quatevia.Lotas.Service.Properties.Settings.Default.fichierano = Quatevia.Lotas.Service.Properties.Settings.Default.fichiersha = Quatevia.Lotas.Service.Properties.Settings.Default.fichiersta = string.Empty;
 
                 foreach (string ficRDE in fichiers)
                 {

@@ -266,14 +266,14 @@ namespace Quatevia.Lotas.Service
                         GenerationCorpJson(infos);
                         xmltxtwrt.WriteEndElement();
 
-                        // Mode and origin are joined into one field with no separator, and so are
-                        // mode and destination. For example, ModeEntree "8" and Provenance "7"
-                        // give "87". Sex is upper-cased here but written as stored in the JSON.
+                        // Mode and origin go in two columns, and so do mode and destination, one
+                        // for each name of the header. Sex is upper-cased here but written as
+                        // stored in the JSON.
                         istwriter.WriteLine(String.Format("{0}\tP\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}", infos.NTas, FinessGeo,
                             infos.NoSejourAdministratif, (infos.OBSTE ? "OBSTE" : "AUTRE"), infos.Sexe.ToUpper(),
                             String.Format("{0}", infos.Age), String.Format("{0}", infos.DateEntreeSejour.ToString(UtilsLoTas.DATE_FORMAT)),
-                            String.Format("{0}{1}", infos.ModeEntree, infos.Provenance), infos.DateSortieSejour.ToString(UtilsLoTas.DATE_FORMAT),
-                            String.Format("{0}{1}", infos.ModeSortie, infos.Destination), infos.GHPC));
+                            String.Format("{0}\t{1}", infos.ModeEntree, infos.Provenance), infos.DateSortieSejour.ToString(UtilsLoTas.DATE_FORMAT),
+                            String.Format("{0}\t{1}", infos.ModeSortie, infos.Destination), infos.GHPC));
                     }
                 }
                 //echantillon reserve
@@ -288,8 +288,8 @@ namespace Quatevia.Lotas.Service
                         istwriter.WriteLine(String.Format("{0}\tR\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}", infos.NTas, FinessGeo,
                             infos.NoSejourAdministratif, (infos.OBSTE ? "OBSTE" : "AUTRE"), infos.Sexe.ToUpper(),
                             String.Format("{0}", infos.Age), String.Format("{0}", infos.DateEntreeSejour.ToString(UtilsLoTas.DATE_FORMAT)),
-                            String.Format("{0}{1}", infos.ModeEntree, infos.Provenance), infos.DateSortieSejour.ToString(UtilsLoTas.DATE_FORMAT),
-                            String.Format("{0}{1}", infos.ModeSortie, infos.Destination), infos.GHPC));
+                            String.Format("{0}\t{1}", infos.ModeEntree, infos.Provenance), infos.DateSortieSejour.ToString(UtilsLoTas.DATE_FORMAT),
+                            String.Format("{0}\t{1}", infos.ModeSortie, infos.Destination), infos.GHPC));
                     }
                 }
                 /*--------------------FIN DU REMPLISSAGE DU DOCUMENT XML-----------------*/
@@ -389,9 +389,9 @@ namespace Quatevia.Lotas.Service
                 writerJson.WritePropertyName(Quatevia.Lotas.Service.Xml.CHAMP);
                 writerJson.WriteValue("had");
                 writerJson.WritePropertyName(Quatevia.Lotas.Service.Xml.DEBUT_PERIODE);
-                writerJson.WriteValue("01/02/2018");
+                writerJson.WriteValue(_datedebut.ToString(UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER));
                 writerJson.WritePropertyName(Quatevia.Lotas.Service.Xml.FIN_PERIODE);
-                writerJson.WriteValue("30/11/2018");
+                writerJson.WriteValue(srv.DateFin.ToString(UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER));
                 writerJson.WritePropertyName(Quatevia.Lotas.Service.Xml.DATE_TAS);
                 // Both parts use the current culture's formats, so the text differs between
                 // machines with different regional settings. The time comes first, then the date.
