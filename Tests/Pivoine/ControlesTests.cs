@@ -63,6 +63,7 @@ namespace Tests.Pivoine
             d.RPS.Add(DonneesPsy.LigneRPS("IPP004", "ENTREE", datEnt: "00002015"));
             d.RPS.Add(DonneesPsy.LigneRPS("IPP005", "SEQUENCE", datDebSeq: "04012015"));
             d.RPS.Add(DonneesPsy.LigneRPS("IPP006", "DP", dp: "F999"));
+            d.RPS.Add(DonneesPsy.LigneRPS("IPP009", "DPPARTIEL", dp: "F0"));
             d.RPS.Add(DonneesPsy.LigneRPS("IPP007", "DAS", das: new[] { "F200", "Z999" }));
             d.RPS.Add(DonneesPsy.LigneRPS("IPP008", "ANNEENAISS", datNaiss: "    1970"));
             d.Traiter();
@@ -74,6 +75,7 @@ namespace Tests.Pivoine
             Assert.Equal("F006", codes["ENTREE"]);
             Assert.Equal("F010", codes["SEQUENCE"]);
             Assert.Equal("F012", codes["DP"]);
+            Assert.Equal("F012", codes["DPPARTIEL"]);
             Assert.Equal("F013", codes["DAS"]);
             Assert.False(codes.ContainsKey("ANNEENAISS"));
             // Non-blocking faults leave the RPS in the anonymised file, the postal code then
@@ -88,33 +90,44 @@ namespace Tests.Pivoine
         public void Codes_retour_et_doublons_du_chainage()
         {
             var d = new DonneesPsy();
-            foreach (string sej in new[] { "SEJ1", "SEJ2", "SEJ3", "SEJ4", "SEJ5" })
+            foreach (string sej in new[] { "SEJ1", "SEJ2", "SEJ3", "SEJ4", "SEJ5", "SEJ6" })
                 d.RPS.Add(DonneesPsy.LigneRPS("IPP" + sej, sej));
             d.HospPmsi.Add(DonneesPsy.LigneHospPmsi("ADM1", "SEJ1"));
             d.HospPmsi.Add(DonneesPsy.LigneHospPmsi("ADM2", "SEJ2"));
             d.HospPmsi.Add(DonneesPsy.LigneHospPmsi("ADM3", "SEJ3"));
             d.HospPmsi.Add(DonneesPsy.LigneHospPmsi("ADM4A", "SEJ4"));
             d.HospPmsi.Add(DonneesPsy.LigneHospPmsi("ADM4B", "SEJ4"));
+            d.HospPmsi.Add(DonneesPsy.LigneHospPmsi("ADM6", "SEJ6"));
             d.HospPmsi.Add("TROP COURT");
             d.AnoHosp.Add(DonneesPsy.LigneAnoHosp("ANONYME1", "ADM1", codeRetour: "1000"));
             d.AnoHosp.Add(DonneesPsy.LigneAnoHosp("ANONYME2A", "ADM2"));
             d.AnoHosp.Add(DonneesPsy.LigneAnoHosp("ANONYME2B", "ADM2"));
             d.AnoHosp.Add(DonneesPsy.LigneAnoHosp("ANONYME3", "ADM3").Remove(8, 1).Insert(8, "#"));
+            // Two rows of one patient that differ in other fields, and a row of another patient.
+            d.AnoHosp.Add(DonneesPsy.LigneAnoHosp("ANONYME6A", "ADM6"));
+            d.AnoHosp.Add(DonneesPsy.LigneAnoHosp("ANONYME6A", "ADM6", datHosp: "06012015"));
+            d.AnoHosp.Add(DonneesPsy.LigneAnoHosp("ANONYME6B", "ADM6"));
             d.Traiter();
 
-            Assert.Equal(new[] { "A001", "A002", "A002", "CR_NSS_1" }, MoteurPublic.LstErrAHCurr.Select(e => e.ErrCod).OrderBy(c => c));
+            Assert.Equal(new[] { "A001", "A002", "A002", "A002", "A002", "CR_NSS_1" }, MoteurPublic.LstErrAHCurr.Select(e => e.ErrCod).OrderBy(c => c));
             Assert.Equal(new[] { "H001", "H002", "H002" }, MoteurPublic.LstErrHPCurr.Select(e => e.ErrCod).OrderBy(c => c));
             var codes = CodesParSejour();
             Assert.Equal("C001,C002", codes["SEJ2"]);
             Assert.Equal("C001,C002", codes["SEJ3"]);
             Assert.Equal("C002", codes["SEJ4"]);
             Assert.Equal("C002", codes["SEJ5"]);
+            Assert.Equal("C001,C002", codes["SEJ6"]);
             Assert.False(codes.ContainsKey("SEJ1"));
             // One ANO line per stay; the stays without a patient get the placeholder.
             var ano = File.ReadAllLines(Rep.Wks + "chainage.ano.txt");
-            Assert.Equal(5, ano.Length);
+            Assert.Equal(6, ano.Length);
             Assert.Equal("1000", ano[0].Substring(30, 4));
-            Assert.Equal(4, ano.Count(l => l.Substring(30, 6) == "999922"));
+            Assert.Equal(5, ano.Count(l => l.Substring(30, 6) == "999922"));
+            // In the error log the stay identifiers of HOSP-PMSI take the columns that ANO-HOSP
+            // lines leave "N/A".
+            var journal = File.ReadAllLines(Rep.Log + DonneesPsy.Finess + ".2015.3.erreurs.csv", System.Text.Encoding.Default).Select(l => l.Split(';')).ToList();
+            Assert.Contains(journal, c => c[2] == "H002" && c[7] == "ADM4A" && c[8] == "SEJ4" && c[11] == "N/A");
+            Assert.Contains(journal, c => c[2] == "A002" && c[7] == "N/A" && c[8] == "N/A");
         }
 
         [Fact]

@@ -31,7 +31,10 @@ namespace Tests.Pivoine
         public void Traitement_RPS_anonymise_chaine_et_ecrit_journal_et_rapport()
         {
             var d = JeuRPS();
-            string resume = d.Traiter();
+            string resume;
+            // The geographic-code table is read while another reader holds it.
+            using (new FileStream(FicAppli.Ref.ficCodeGeo, FileMode.Open, FileAccess.Read, FileShare.Read))
+                resume = d.Traiter();
 
             Assert.Contains("RPS exportés : 3 (2 séjours, 2 séjours chaînés)", resume);
             var rpsa = File.ReadAllLines(FicAppli.Export.ficRPSA);
@@ -140,6 +143,22 @@ namespace Tests.Pivoine
             Assert.Equal(MoteurPublic.ChaineSignatureDatim, File.ReadAllText(Rep.Wks + Cst.Fichiers.sgndatim));
             Assert.Equal(2, Directory.GetFiles(Rep.Sauvegarde, DonneesPsy.Finess + ".2015.3.*.zip").Length);
             Assert.True(File.Exists(Path.Combine(panier, DonneesPsy.Finess + ".2015.3.rimp.zip")));
+
+            // A backup of input files alone, under a culture whose dates use dots, still writes
+            // both archives.
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var entrees = new OSauvegarde();
+                entrees.MajParam(Path.Combine(d.Dossier, "entrees"), "seules");
+                entrees.AjoutZipIn(Path.Combine(d.Dossier, "rps.txt"));
+                entrees.CreaSauvegarde();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            }
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(d.Dossier, "entrees"), "seules.*.zip").Length);
         }
 
         [Fact]

@@ -185,10 +185,9 @@ namespace Quatevia.PIVOINE
 			}
 			catch(Exception innerException)
 			{
-				// Only the message is kept in the new exception. The inner exception passed on is
-				// the original's own inner exception, not the original, so its type and stack
-				// trace are dropped when it has no inner exception.
-				throw new Exception("FichierCSV" + Environment.NewLine + innerException.Message, innerException.InnerException);
+				// The original exception is passed on as the inner one, with its type and stack
+				// trace.
+				throw new Exception("FichierCSV" + Environment.NewLine + innerException.Message, innerException);
 			}
 			finally
 			{
@@ -323,7 +322,7 @@ namespace Quatevia.PIVOINE
 			catch(Exception innerException)
 			{
 				// As for the CSV, only the message and the original's inner exception are kept.
-				throw new Exception("Fichier RAPPORT" + Environment.NewLine + innerException.Message, innerException.InnerException);
+				throw new Exception("Fichier RAPPORT" + Environment.NewLine + innerException.Message, innerException);
 			}
 			finally
 			{

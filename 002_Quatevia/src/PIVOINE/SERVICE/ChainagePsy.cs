@@ -436,7 +436,7 @@ namespace Quatevia.PIVOINE.SERVICE
                     {
                         case "1":
                             if (AHtmp != null)
-                                MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_NAS_1", "No administratif de séjour manquant (vide)", AHtmp.Sexe, "1", "Chaînage"));
+                                MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_NAS_1", "No administratif de séjour manquant (vide)", AHtmp.sID, "1", "Chaînage"));
                             break;
                     }
                     // Reference-date errors are logged against the RPS stay, not the ANO-HOSP
@@ -583,7 +583,7 @@ namespace Quatevia.PIVOINE.SERVICE
             }
             catch (Exception e)
             {
-                throw new Exception("CHAINAGE CreaLstANODef" + Environment.NewLine + e.Message, e.InnerException);
+                throw new Exception("CHAINAGE CreaLstANODef" + Environment.NewLine + e.Message, e);
             }
         }
 
@@ -658,20 +658,21 @@ namespace Quatevia.PIVOINE.SERVICE
                 MoteurPublic.LstAHCurr.Clear();
                 MoteurPublic.LstAHCurr = lstAHDistincts;
 
-                // A remaining group with the same sID and sNumANO differs only in other fields. It
-                // is replaced by a copy of its first row.
+                // A remaining group with the same sID and sNumANO differs only in other fields. Its
+                // rows are replaced by a copy of its first row; rows of the same sID with another
+                // sNumANO stay for the check below.
                 var lst = (from c in MoteurPublic.LstAHCurr
                            group c by new { c.sID, c.sNumANO } into x
 
                            where x.Count() > 1
 
-                           select x.First().sID);
+                           select x.First());
 
-                List<string> ListDblNumadmin = lst.ToList();
-                foreach (string curr in ListDblNumadmin)
+                List<ANO_HOSP> ListDblNumadmin = lst.ToList();
+                foreach (ANO_HOSP curr in ListDblNumadmin)
                 {
 
-                    var ListProbAH = MoteurPublic.LstAHCurr.FindAll(e => e.sID == curr).ToList();
+                    var ListProbAH = MoteurPublic.LstAHCurr.FindAll(e => e.sID == curr.sID && e.sNumANO == curr.sNumANO).ToList();
 
                     // The copy is taken before the removal below, so the row re-added after the
                     // deletions is not one of the removed instances.
@@ -931,7 +932,7 @@ namespace Quatevia.PIVOINE.SERVICE
                     {
                         case "1":
                             if (AHtmp != null)
-                                MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_NAS_1", "No administratif de séjour manquant (vide)", AHtmp.Sexe, "1", "Chaînage"));
+                                MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_NAS_1", "No administratif de séjour manquant (vide)", AHtmp.sID, "1", "Chaînage"));
                             break;
                     }
                     switch (lstobj.sCodeRetChainage.Substring(6, 1))
@@ -1049,15 +1050,16 @@ namespace Quatevia.PIVOINE.SERVICE
 
                         Quatevia.Pmsi.PivoineOQN.Metier.Formats.fmtRPS SejCur = Quatevia.Pmsi.PivoineOQN.Metier.Moteur.ColListRPS.Find(e => (e.NoSej.Trim() == TraCurr.RPSCorrespondance.NoSej.Trim()));
                         // A C002 error is logged on the RPS stay for each sequence left without
-                        // linkage.
+                        // linkage, and the stay is marked as erroneous.
                         Quatevia.Pmsi.PivoineOQN.Metier.Moteur.ColListErrRPS.Add(new Quatevia.Pmsi.PivoineOQN.Metier.Formats.ERRRPS(SejCur, "C002", "N° de séjour sans HOSP-PMSI associé", SejCur.NoSej, "3"));
+                        SejCur.ErreurRPS = true;
                     }
                     MoteurPublic.EntierNbAnoExp = MoteurPublic.LstANOCurr.Count;
                 }
             }
             catch (Exception e)
             {
-                throw new Exception("CHAINAGE CreaLstANODef" + Environment.NewLine + e.Message, e.InnerException);
+                throw new Exception("CHAINAGE CreaLstANODef" + Environment.NewLine + e.Message, e);
             }
         }
     }

@@ -102,8 +102,9 @@ namespace Quatevia.PIVOINE.SERVICE
                     }
                 }
 
-                // The file is opened on every call and closed in the finally block below.
-                FileStream F1 = new FileStream(TabBin, FileMode.Open);
+                // The file is opened on every call, for reading only so that other conversions can
+                // read it at the same time, and closed in the finally block below.
+                FileStream F1 = new FileStream(TabBin, FileMode.Open, FileAccess.Read, FileShare.Read);
                 BinaryReader br = new BinaryReader(F1, Encoding.Default); // le constructeur BinaryReader prend un Stream en entree
                 try
                 {

@@ -233,7 +233,8 @@ namespace Quatevia.PIVOINE.SERVICE
             try
             {
                 if (!mIsReference) LoadReference(table_ref);
-                return (csDiag.Contains(sCode));
+                // A code exists when it is a whole line of the reference.
+                return ((Environment.NewLine + csDiag).Contains(Environment.NewLine + sCode + Environment.NewLine));
             }
             catch
             {

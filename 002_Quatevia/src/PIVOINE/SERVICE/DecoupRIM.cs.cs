@@ -118,13 +118,16 @@ namespace Quatevia.PIVOINE.SERVICE
             // results.
             File.Delete(OutputDir + "\\fix_rpa.tmp.txt");
             File.Delete(OutputDir + "\\var_rpa.tmp.txt");
-            StreamWriter swFix = new StreamWriter(OutputDir + "\\fix_rpa.tmp.txt", false, System.Text.Encoding.Default);
-            StreamWriter swVar = new StreamWriter(OutputDir + "\\var_rpa.tmp.txt", false, System.Text.Encoding.Default);
-            StreamReader srR1 = new StreamReader(FileToProcess, System.Text.Encoding.Default);
+            StreamWriter swFix = null;
+            StreamWriter swVar = null;
+            StreamReader srR1 = null;
 
             // Lecture du fichier à traiter ligne par ligne
             try
             {
+                swFix = new StreamWriter(OutputDir + "\\fix_rpa.tmp.txt", false, System.Text.Encoding.Default);
+                swVar = new StreamWriter(OutputDir + "\\var_rpa.tmp.txt", false, System.Text.Encoding.Default);
+                srR1 = new StreamReader(FileToProcess, System.Text.Encoding.Default);
                 string sR1 = string.Empty;
                 string sTR1 = string.Empty;
 
@@ -157,9 +160,9 @@ namespace Quatevia.PIVOINE.SERVICE
             }
             finally
             {
-                srR1.Close();
-                swVar.Close();
-                swFix.Close();
+                if (srR1 != null) srR1.Close();
+                if (swVar != null) swVar.Close();
+                if (swFix != null) swFix.Close();
             }
         }
 

@@ -51,10 +51,12 @@ namespace Quatevia.PIVOINE.SERVICE
             strPrefixe = sParametres;
             strDirSauvegarde = sDirCur;
 
-            // Only the root is created here. AjoutZipIn and AjoutZipOut create the in and out
-            // subfolders.
+            // The root and its in and out subfolders are created here, so that CreaSauvegarde finds
+            // both even when only one kind of file was added.
             if (!Directory.Exists(strDirSauvegarde))
                 Directory.CreateDirectory(strDirSauvegarde);
+            Directory.CreateDirectory(strDirSauvegarde + "/in");
+            Directory.CreateDirectory(strDirSauvegarde + "/out");
         }
 
 
@@ -67,10 +69,10 @@ namespace Quatevia.PIVOINE.SERVICE
             cDateSeparator[1] = ':';
             DateTime dt = DateTime.Now;
 
-            // Splitting on '/' requires the current culture's short date to have three parts, and
-            // their order follows that culture. Example: parts 5 and 3, the year, and a time of
+            // The date is written day, month and year with '/' whatever the current culture, so
+            // the split always gives three parts. Example: 5 March, the year, and a time of
             // 14:07:09 give 05 + 03 + the year + 140709, fourteen digits.
-            String[] sDate = dt.Date.ToString("d").Split(cDateSeparator);
+            String[] sDate = dt.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).Split(cDateSeparator);
 
             string sRetour = sDate[0].PadLeft(2, '0') +
             sDate[1].PadLeft(2, '0') +
@@ -86,8 +88,8 @@ namespace Quatevia.PIVOINE.SERVICE
         /// </summary>
         public void CreaSauvegarde()
         {
-            // Any failure, including a missing in or out subfolder, is rethrown as a plain
-            // Exception whose message starts with "Sauvegarde". The inner stack trace is not kept.
+            // Any failure is rethrown as a plain Exception whose message starts with "Sauvegarde".
+            // The inner stack trace is not kept.
             try
             {
 

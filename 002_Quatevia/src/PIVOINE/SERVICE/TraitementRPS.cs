@@ -83,8 +83,8 @@ namespace Quatevia.PIVOINE.SERVICE
                     // totals always add up to the error list count.
                     int nbRpsHorsPeriode = liste.Where(e => e.ErrCod == "B005").Count();
 
-                    MoteurPublic.NB_RPS_HORSPERIODE = nbRpsHorsPeriode;
-                    MoteurPublic.NB_RPS_ERRFORMAT = Moteur.ColListErrRPS.Count - nbRpsHorsPeriode;
+                    MoteurPublic.NB_RPS_HORSPERIODE = this.m_NB_RPS_HORSPERIODE = nbRpsHorsPeriode;
+                    MoteurPublic.NB_RPS_ERRFORMAT = this.m_NB_RPS_ERRFORMAT = Moteur.ColListErrRPS.Count - nbRpsHorsPeriode;
                 }
                 else
                 {
@@ -243,9 +243,8 @@ namespace Quatevia.PIVOINE.SERVICE
             try
             {
                 listeInfosFluxRPS = new List<InfosRPS>();
-                // The stay number is trimmed on both sides only in this join. Tests 116 and 117
-                // compare the trimmed stay number with an untrimmed one, so padding can make the
-                // three tests match different stays.
+                // The stay number is trimmed on both sides, as in tests 116 and 117, so padding
+                // does not make the three tests match different stays.
                 listeInfosFluxRPS = Moteur.ColListRPS
                     .Join(MoteurPublic.LstHPCurr, e => e.NoSej.Trim(), g => g.NumSejour.Trim(), (e, g) => new { e.Ipp, g.NumSejour, NumAdministratifSejour = g.NumIdentAdminSejour })
                     .Join(MoteurPublic.LstAHCurr, y => y.NumAdministratifSejour.Trim(), p => p.sID, (x, h) => new InfosRPS { NumSejour = x.NumSejour.Trim(), Ipp = x.Ipp.Trim(), NumAno = h.sNumANO + h.RgBeneficiaire + h.RgNaissance })
@@ -328,7 +327,7 @@ namespace Quatevia.PIVOINE.SERVICE
                 // Dates are compared as raw values with no normalisation. Any difference in format
                 // between the two sources is reported as a mismatch.
                 var listDat116 = Moteur.ColListRPS
-                        .Join(MoteurPublic.LstHPCurr, e => e.NoSej.Trim(), g => g.NumSejour, (e, g) => new { RPS = e, NumaAdmin = g.NumIdentAdminSejour.Trim() })
+                        .Join(MoteurPublic.LstHPCurr, e => e.NoSej.Trim(), g => g.NumSejour.Trim(), (e, g) => new { RPS = e, NumaAdmin = g.NumIdentAdminSejour.Trim() })
                         .Join(MoteurPublic.LstAHCurr, y => y.NumaAdmin, p => p.sID, (x, h) => new { rpsCurr = x, ahCurr = h })
                         .Where(e => e.rpsCurr.RPS.DatNaiss != e.ahCurr.DateNaissance)
                         .Select(e => new { RPS = e.rpsCurr.RPS, ahCurr = e.ahCurr });
@@ -356,7 +355,7 @@ namespace Quatevia.PIVOINE.SERVICE
             try
             {
                 var listSex117 = Moteur.ColListRPS
-                        .Join(MoteurPublic.LstHPCurr, e => e.NoSej.Trim(), g => g.NumSejour, (e, g) => new { RPS = e, NumaAdmin = g.NumIdentAdminSejour.Trim() })
+                        .Join(MoteurPublic.LstHPCurr, e => e.NoSej.Trim(), g => g.NumSejour.Trim(), (e, g) => new { RPS = e, NumaAdmin = g.NumIdentAdminSejour.Trim() })
                         .Join(MoteurPublic.LstAHCurr, y => y.NumaAdmin, p => p.sID, (x, h) => new { rpsCurr = x, ahCurr = h })
                         .Where(e => e.rpsCurr.RPS.Sexe != e.ahCurr.Sexe)
                         .Select(e => new { RPS = e.rpsCurr.RPS, ahCurr = e.ahCurr });

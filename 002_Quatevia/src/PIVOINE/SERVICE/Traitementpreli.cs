@@ -121,7 +121,7 @@ namespace Quatevia.PIVOINE.SERVICE
         public void ControlePreliminaires_RPS()
         {
             List<string> oListeDeNoSejAExclure = null;
-            iControle_Longueur = iControle_Caractere = iControle_Format = iControle_FINESS = iControle_Trimestre = iControle_Coherence = 0;
+            iControle_Longueur = iControle_Caractere = iControle_Format = iControle_FINESS = iControle_Trimestre = iControle_Coherence = iControle_NoSejour = 0;
             int iLigENTestees = 0;
 
             TempFileCollection tmpCollection = new TempFileCollection();
@@ -133,6 +133,7 @@ namespace Quatevia.PIVOINE.SERVICE
             StreamWriter objCopyFile = new StreamWriter(ResultFile, false, Encoding.Default);
 
             StreamWriter objOut = new StreamWriter(ErrorFile, false, Encoding.Default);
+            StreamReader objFichRead = null;
 
             try
             {
@@ -141,7 +142,7 @@ namespace Quatevia.PIVOINE.SERVICE
                 // A non-zero return from any2ansi stops the run before any line is checked.
                 if (objConvert.any2ansi(FileToProcess, tmpCollection.BasePath + @"~rim.asc.tmp", true) != 0) throw new Exception(Quatevia.MessagesChargement.ValeursStatiques.ERREUR_CONVERT_FICHIER);
 
-                StreamReader objFichRead = new StreamReader(tmpCollection.BasePath + @"~rim.asc.tmp", Encoding.Default);
+                objFichRead = new StreamReader(tmpCollection.BasePath + @"~rim.asc.tmp", Encoding.Default);
 
                 string sLine = string.Empty;
 
@@ -170,8 +171,10 @@ namespace Quatevia.PIVOINE.SERVICE
             finally
             {
  
-                // The temporary converted file is removed even when the conversion or a control
-                // fails.
+                // The temporary converted file is closed and removed even when the conversion or a
+                // control fails.
+                if (objFichRead != null)
+                    objFichRead.Close();
                 tmpCollection.Delete();
                 if (objCopyFile != null)
                     objCopyFile.Close();
@@ -194,6 +197,7 @@ namespace Quatevia.PIVOINE.SERVICE
             File.Delete(ResultFile);
             StreamWriter objCopyFile = new StreamWriter(ResultFile, false, Encoding.Default);
             StreamWriter objOut = new StreamWriter(ErrorFile, false, Encoding.Default);
+            StreamReader objFichRead = null;
 
             try
             {
@@ -201,7 +205,7 @@ namespace Quatevia.PIVOINE.SERVICE
 
                 if (objConvert.any2ansi(FileToProcess, tmpCollection.BasePath + @"~rim.asc.tmp", true) != 0) throw new Exception(Quatevia.MessagesChargement.ValeursStatiques.ERREUR_CONVERT_FICHIER);
 
-                StreamReader objFichRead = new StreamReader(tmpCollection.BasePath + @"~rim.asc.tmp", Encoding.Default);
+                objFichRead = new StreamReader(tmpCollection.BasePath + @"~rim.asc.tmp", Encoding.Default);
 
                 string sLine = string.Empty;
                 while ((sLine = objFichRead.ReadLine()) != null)
@@ -223,6 +227,8 @@ namespace Quatevia.PIVOINE.SERVICE
 
             finally
             {
+                if (objFichRead != null)
+                    objFichRead.Close();
                 tmpCollection.Delete();
                 objCopyFile.Close();
                 objOut.Close();

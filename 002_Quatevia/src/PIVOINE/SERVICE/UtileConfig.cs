@@ -90,7 +90,7 @@ namespace Quatevia.PIVOINE.SERVICE
 					XmlNode NomParametre = this.m_XMLDoc.SelectSingleNode("/UtileParametres/Parametre[@nom='" + NomParam + "']");
 					if (NomParametre == null) 
 					{
-						throw new Exception(string.Format("Le noeud dans le fichier UtilEPop.config n'existe pas", NomParam));
+						throw new Exception(string.Format("Le noeud {0} dans le fichier UtilEPop.config n'existe pas", NomParam));
 					}
 					else 
 					{

@@ -36,9 +36,9 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Export
 
         /// <summary>
         /// Fonction de génération du fichier a exporter.
-        /// Retourne : rien
+        /// Retourne : true quand l'archive a été construite.
         /// </summary>
-        public void GenereExport()
+        public bool GenereExport()
         {
             string sFichierExport;
             string sVerExport;
@@ -95,21 +95,23 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Export
 
                 this.mtArchiveEPOP.ArchiveID = MoteurPublic.ChaineSignatureDatim;
 
-                // A false result is reported here, but the method does not return it; callers
-                // cannot tell that the build failed.
+                // A false result is reported here and returned to the caller.
                 if (this.mtArchiveEPOP.construitArchive() == false)
                 {
                     MessageBox.Show("La création de l'archive d'export n'a pas abouti", "PIVOINE - Génération du fichier d'export",
                     MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    return false;
                 }
+                return true;
             }
             catch (Exception e)
             {
-                // Exceptions are shown to the user and swallowed, so GenereExport never throws to
-                // its caller.
+                // Exceptions are shown to the user and reported as false, so GenereExport never
+                // throws to its caller.
                 MessageBox.Show("La création de l'archive d'export n'a pas abouti : " + Environment.NewLine + e.Message,
                 "Export - Génération du fichier",
                 MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                return false;
             }
         }
 

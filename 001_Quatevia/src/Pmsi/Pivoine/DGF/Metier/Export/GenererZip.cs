@@ -41,10 +41,8 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Export
                 // always holds at least this entry.
                 string sFileVer = Rep.Wks + "sgndatim.ver";
                 fileExportation.AjoutExport(sFileVer);
-                // GenereExport catches its own errors and shows its own message, so false here
-                // only reflects exceptions thrown before this call or escaping it.
-                fileExportation.GenereExport();
-                return true;
+                // GenereExport catches its own errors, shows its own message and returns false.
+                return fileExportation.GenereExport();
             }
             catch (Exception e)
             {

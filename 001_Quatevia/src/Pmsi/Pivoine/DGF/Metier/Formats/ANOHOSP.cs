@@ -300,6 +300,10 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Formats
             {
                 ANO_PMSI result = new ANO_PMSI();
 
+                result.NbObs = OProv.NbObs;
+                result.sSignVersion = OProv.sSignVersion;
+                result.sCleIntegrite = OProv.sCleIntegrite;
+                result.bLongOK = OProv.bLongOK;
                 result.sCodeRetChainage = OProv.sCodeRetChainage;
                 result.sNumANO = OProv.sNumANO;
                 result.sFormatVH = OProv.sFormatVH;

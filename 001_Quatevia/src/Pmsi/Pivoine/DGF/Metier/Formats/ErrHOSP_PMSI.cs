@@ -82,8 +82,8 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Formats
         }
 
         /// <summary>
-        /// Columns line up with the ANO-HOSP error line: patient fields are "N/A" here and the stay
-        /// identifiers follow them.
+        /// Columns line up with the ANO-HOSP error line: the stay identifiers take the two columns
+        /// that the ANO-HOSP line leaves "N/A", and the patient fields are "N/A" here.
         /// </summary>
         public override string ToString()
         {
@@ -96,14 +96,14 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Formats
             sLigneErreur = sLigneErreur + TypeErreur + cSep;
             sLigneErreur = sLigneErreur + ValeurErr + cSep;
             sLigneErreur = sLigneErreur + ObjetErreur.NbObs + cSep;
+            sLigneErreur = sLigneErreur + ObjetErreur.NumIdentAdminSejour + cSep;
+            sLigneErreur = sLigneErreur + ObjetErreur.NumSejour + cSep;
             // Four "N/A" columns cover the birth date, sex and the two patient identifiers that
             // only the ANO-HOSP line carries.
             sLigneErreur += "N/A" + cSep;
             sLigneErreur += "N/A" + cSep;
             sLigneErreur += "N/A" + cSep;
             sLigneErreur += "N/A" + cSep;
-            sLigneErreur = sLigneErreur + ObjetErreur.NumIdentAdminSejour + cSep;
-            sLigneErreur = sLigneErreur + ObjetErreur.NumSejour + cSep;
             // An empty final column keeps the field count equal to the ANO-HOSP line, which ends
             // with the STC variables.
             sLigneErreur += cSep;
