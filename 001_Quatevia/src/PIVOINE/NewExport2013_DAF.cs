@@ -166,28 +166,28 @@ namespace Quatevia.PIVOINE
 				streamWriter.WriteLine(enteteCsv);
 				// Each list getter throws if that list was never assigned. In that case the log is
 				// left holding only the header and any rows already written.
-				foreach(ERRRPS current in lstRPS)
+				foreach(ERRRPS erreurRps in lstRPS)
 				{
-					streamWriter.WriteLine(current.ToString());
+					streamWriter.WriteLine(erreurRps.ToString());
 				}
-				foreach(ERRRAA current2 in lstRAA)
+				foreach(ERRRAA erreurRaa in lstRAA)
 				{
-					streamWriter.WriteLine(current2.ToString());
+					streamWriter.WriteLine(erreurRaa.ToString());
 				}
-				foreach(ErrANO_HOSP current3 in LstAH)
+				foreach(ErrANO_HOSP erreurAnoHosp in LstAH)
 				{
-					streamWriter.WriteLine(current3.ToString());
+					streamWriter.WriteLine(erreurAnoHosp.ToString());
 				}
-				foreach(ErrHOSP_PMSI current4 in LstHP)
+				foreach(ErrHOSP_PMSI erreurHospPmsi in LstHP)
 				{
-					streamWriter.WriteLine(current4.ToString());
+					streamWriter.WriteLine(erreurHospPmsi.ToString());
 				}
 			}
-			catch(Exception innerException)
+			catch(Exception ex)
 			{
 				// The original exception is passed on as the inner one, with its type and stack
 				// trace.
-				throw new Exception("FichierCSV" + Environment.NewLine + innerException.Message, innerException);
+				throw new Exception("FichierCSV" + Environment.NewLine + ex.Message, ex);
 			}
 			finally
 			{
@@ -319,10 +319,10 @@ namespace Quatevia.PIVOINE
 				streamWriter.WriteLine("</BODY>");
 				streamWriter.WriteLine("</HTML>");
 			}
-			catch(Exception innerException)
+			catch(Exception ex)
 			{
-				// As for the CSV, only the message and the original's inner exception are kept.
-				throw new Exception("Fichier RAPPORT" + Environment.NewLine + innerException.Message, innerException);
+				// As for the CSV, the original exception is passed on as the inner one.
+				throw new Exception("Fichier RAPPORT" + Environment.NewLine + ex.Message, ex);
 			}
 			finally
 			{
@@ -338,24 +338,24 @@ namespace Quatevia.PIVOINE
 		/// Text is inserted into the HTML without escaping, so file paths containing &lt; or &amp;
 		/// appear as raw markup.
 		/// </summary>
-		private string Souligne(string o)
+		private string Souligne(string texte)
 		{
-			return "<u>" + o + "</u>";
+			return "<u>" + texte + "</u>";
 		}
 		
-		private string Titre2(string o)
+		private string Titre2(string texte)
 		{
-			return "<h2>" + o + "</h2>";
+			return "<h2>" + texte + "</h2>";
 		}
 		
-		private string Titre3(string o)
+		private string Titre3(string texte)
 		{
-			return "<h3>" + o + "</h3>";
+			return "<h3>" + texte + "</h3>";
 		}
 		
-		private string Titre4(string o)
+		private string Titre4(string texte)
 		{
-			return "<h4>" + o + "</h4>";
+			return "<h4>" + texte + "</h4>";
 		}
 		
 		private string DebutListe()
@@ -368,9 +368,9 @@ namespace Quatevia.PIVOINE
 			return "</ul>";
 		}
 		
-		private string ElementListe(string o)
+		private string ElementListe(string texte)
 		{
-			return "<li>" + o + "</li>";
+			return "<li>" + texte + "</li>";
 		}
 	}
 }

@@ -455,15 +455,15 @@ namespace Quatevia.PIVOINE.SERVICE
         }
 
 
-        private List<string> ControleCoherenceNumSej(string strErrorFile)
+        private List<string> ControleCoherenceNumSej(string strFichierResultat)
         {
             try
             {
                 // The exclusion list is built in a first full pass, and the second pass then
                 // rewrites the file without those stays.
-                List<string> oListeDesNoSejAExclure = DeterminationNoSejErreur(strErrorFile);
+                List<string> oListeDesNoSejAExclure = DeterminationNoSejErreur(strFichierResultat);
 
-                SuppressionRPSErreur(strErrorFile, oListeDesNoSejAExclure);
+                SuppressionRPSErreur(strFichierResultat, oListeDesNoSejAExclure);
                 return oListeDesNoSejAExclure;
             }
 
@@ -475,7 +475,7 @@ namespace Quatevia.PIVOINE.SERVICE
 
         }
 
-        private List<string> DeterminationNoSejErreur(string strErrorFile)
+        private List<string> DeterminationNoSejErreur(string strFichierResultat)
         {
             // Determination des no séjours en erreur.
             string sLigne = string.Empty;
@@ -487,7 +487,7 @@ namespace Quatevia.PIVOINE.SERVICE
                 oTabNoSej = new Hashtable();
                 oListeDesNoSejAExclure = new List<string>();
 
-                oStreamReader = new StreamReader(strErrorFile, Encoding.Default);
+                oStreamReader = new StreamReader(strFichierResultat, Encoding.Default);
                 while ((sLigne = oStreamReader.ReadLine()) != null)
                 {
                     // The first line seen for a stay is the reference. Any later line of that stay
@@ -519,16 +519,16 @@ namespace Quatevia.PIVOINE.SERVICE
 
         }
 
-        private void SuppressionRPSErreur(string strErrorFile, List<string> oListeDesNoSejAExclure)
+        private void SuppressionRPSErreur(string strFichierResultat, List<string> oListeDesNoSejAExclure)
         {
             string sLigne = string.Empty;
-            string sFileTmp = strErrorFile + ".tmp.txt";
+            string sFileTmp = strFichierResultat + ".tmp.txt";
             StreamReader oStreamReader = null;
             StreamWriter oStreamWriter = null;
 
             try
             {
-                oStreamReader = new StreamReader(strErrorFile, Encoding.Default);
+                oStreamReader = new StreamReader(strFichierResultat, Encoding.Default);
                 oStreamWriter = new StreamWriter(sFileTmp, false, Encoding.Default);
                 while ((sLigne = oStreamReader.ReadLine()) != null)
                 {
@@ -562,7 +562,7 @@ namespace Quatevia.PIVOINE.SERVICE
                     oStreamWriter.Close();
                 // Both streams are closed first because the copy overwrites the file the reader
                 // had open.
-                File.Copy(sFileTmp, strErrorFile, true);
+                File.Copy(sFileTmp, strFichierResultat, true);
                 File.Delete(sFileTmp);
             }
         }

@@ -679,8 +679,8 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier
                 // in Rep.Ref do not survive a new start. Only the top level is read, so subfolders
                 // are not copied. If the startup "ref" folder is missing, the call throws and the
                 // method returns false.
-                String[] TFileToDelete = System.IO.Directory.GetFiles(Rep.Demarrage + @"/" + "ref");
-                foreach (string FicPath in TFileToDelete)
+                String[] TFileToCopy = System.IO.Directory.GetFiles(Rep.Demarrage + @"/" + "ref");
+                foreach (string FicPath in TFileToCopy)
                 {
                     System.IO.FileInfo MonFichier = new System.IO.FileInfo(FicPath);
                     // Rep.Ref already ends with a separator, so the file name is simply appended
@@ -760,25 +760,25 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier
             // Création du fichier zip correspondant à l'export //
 
             // Génération de l'objet panier ePOP3 //
-            Basket LemonTreeToSendLocally = new Basket("");
+            Basket PanierExport = new Basket("");
             // Ajout du(des) fichiers(s) d'export dans le backet  //
             string NomExport = Rep.Export + ChaineRacineNomTraitement + ".rimp.zip";
             try
             {
 
 
-                LemonTreeToSendLocally.AddFile(NomExport);
+                PanierExport.AddFile(NomExport);
                 // Génération du fichier ZIP d'export //
 
                 // 20081013: l'export se fait dans le lieu choisi par l'utilisateur
-                LemonTreeToSendLocally.Export(repExport);
+                PanierExport.Export(repExport);
 
                 return true;
             }
             catch (Exception ex)
             {
-                string texte5 = "Le fichier d'export n'a pas pu être généré, une erreur s'est produite : " + ex.Message;
-                MessageBox.Show(texte5, "PIVOINE - Problème de génération du fichier zip d'export", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                string msgErr = "Le fichier d'export n'a pas pu être généré, une erreur s'est produite : " + ex.Message;
+                MessageBox.Show(msgErr, "PIVOINE - Problème de génération du fichier zip d'export", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
         }

@@ -18,9 +18,9 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier
 			{
 				CtlPrelRAA.TtPrelRAA();
 			}
-			catch(Exception o)
+			catch(Exception ex)
 			{
-				throw new PivoineException(o.Message, o, "Tt_Preli_RPA");
+				throw new PivoineException(ex.Message, ex, "Tt_Preli_RPA");
 			}
 		}
 		
@@ -35,9 +35,9 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier
 				CtlFormatRAA.VerifFormat();
 				AnonymisationRAA.Anonymiser();
 			}
-			catch(Exception o)
+			catch(Exception ex)
 			{
-				throw new PivoineException(o.Message, o, "Anonymiser_RPA");
+				throw new PivoineException(ex.Message, ex, "Anonymiser_RPA");
 			}
 		}
 	}
