@@ -257,7 +257,6 @@ namespace Quatevia.PIVOINE.SERVICE
             try
             {
                 //Suppression de la trace de la dernière génération
-                string OkDir = System.IO.Path.GetTempPath();
                 string f_OK = System.IO.Path.GetTempPath() + "\\hosp_pmsi.ok.txt";
                 File.Delete(f_OK);
 
@@ -330,7 +329,7 @@ namespace Quatevia.PIVOINE.SERVICE
                 cj = Utils.calcidsej(ID, dtEntSej);
                 // A shorter result is left-padded with spaces and a longer one is cut to its first
                 // 6 characters. For example, "123" gives "   123" and "12345678" gives "123456".
-                return cj.ToString().PadLeft(6).Substring(0, 6);
+                return cj.PadLeft(6).Substring(0, 6);
             }
             catch (Exception e)
             {
@@ -593,7 +592,7 @@ namespace Quatevia.PIVOINE.SERVICE
             {
                 // The anonymous date is read as JJMMAAAA. Any parse or range failure returns
                 // DateTime's default value instead of throwing.
-                return Convert.ToDateTime(new DateTime(Convert.ToInt32(strAnonyme.Substring(4, 4)), Convert.ToInt32(strAnonyme.Substring(2, 2)), Convert.ToInt32(strAnonyme.Substring(0, 2))));
+                return new DateTime(Convert.ToInt32(strAnonyme.Substring(4, 4)), Convert.ToInt32(strAnonyme.Substring(2, 2)), Convert.ToInt32(strAnonyme.Substring(0, 2)));
             }
             catch (Exception) { return default(DateTime); }
         }
@@ -607,7 +606,7 @@ namespace Quatevia.PIVOINE.SERVICE
         private string CalculerIah(ANO_PMSI Curr, Quatevia.Pmsi.PivoineOQN.Metier.Formats.fmtRPS fmtRPScCurr, string codeRetDelai)
         {
             string resultat = "".PadLeft(8);
-            string strDtAdm = ((Quatevia.Pmsi.Pivoine.DGF.Metier.Formats.ANO_HOSP)Curr).DateHospitalisation;
+            string strDtAdm = Curr.DateHospitalisation;
             DateTime DateTmpRS = fmtRPScCurr.dtEntSej;
             try
             {

@@ -142,22 +142,21 @@ namespace Quatevia.PIVOINE.SERVICE
                     // the next key's, so their difference is the record count.
                     RecPosn = (CodeDepInt - 1) * IdxRecSize + CTNRecSize;
                     epn = F1.Seek(RecPosn, SeekOrigin.Begin);
-                    IPtr = Convert.ToInt32((br.ReadByte() * 256) + br.ReadByte());
-                    int Bptr = Convert.ToInt32((br.ReadByte() * 256) + br.ReadByte());
+                    IPtr = (br.ReadByte() * 256) + br.ReadByte();
+                    int Bptr = (br.ReadByte() * 256) + br.ReadByte();
                     if ((Bptr - IPtr) != 0)
                     {
-                        byte[] TabBytes = new byte[(Bptr - IPtr) * ARecSize];
                         // Records start after the 1020-entry index, four bytes each: one byte
                         // matched against the last two postal digits, then a three-byte big-endian
                         // value passed to ORSTRING.
                         epn = F1.Seek((NIdxEntries * IdxRecSize) + (IPtr * ARecSize) + CTNRecSize, SeekOrigin.Begin);
-                        TabBytes = br.ReadBytes((Bptr - IPtr) * ARecSize);
+                        byte[] TabBytes = br.ReadBytes((Bptr - IPtr) * ARecSize);
                         int MatBytes = Convert.ToInt32(sCodePost.Substring(3, 2));
                         int I = 0;
                         Trouve = false;
                         // The scan steps four bytes so only the first byte of each record is
                         // compared; the first match wins.
-                        while (!Trouve && (I < (Bptr - IPtr) * 4))
+                        while (!Trouve && (I < (Bptr - IPtr) * ARecSize))
                         {
                             if (TabBytes[I] == MatBytes)
                             {
@@ -165,10 +164,10 @@ namespace Quatevia.PIVOINE.SERVICE
                             }
                             else
                             {
-                                I = I + 4;
+                                I = I + ARecSize;
                             }
                         }
-                        if (I < (Bptr - IPtr) * 4)
+                        if (I < (Bptr - IPtr) * ARecSize)
                         {
                             epn = TabBytes[I + 1] * 256 * 256 + TabBytes[I + 2] * 256 + TabBytes[I + 3];
                             return ORSTRING(epn);

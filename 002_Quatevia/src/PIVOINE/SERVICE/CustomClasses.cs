@@ -108,7 +108,6 @@ namespace Quatevia.PIVOINE.SERVICE
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CustomFunction()
         {
-            mIsReference=false;
             mIsReference = false;
         }
 

@@ -106,7 +106,7 @@ namespace Quatevia.PIVOINE.SERVICE
             StreamWriter textFileWriter = null;
             try
             {
-                string localfic = Rep.Wks + "hosp_pmsi.autogen.txt";
+                string localfic = Rep.Wks + Cst.Fichiers.hospPmsiAutogen;
                 File.Delete(localfic);
                 textFileReader = new StreamReader(this.m_FichierRPS, Encoding.Default);
                 textFileWriter = new StreamWriter(localfic, false, Encoding.Default);
@@ -137,7 +137,7 @@ namespace Quatevia.PIVOINE.SERVICE
             StreamWriter textFileWriter = null;
             try
             {
-                string localfic = Rep.Wks + "hosp_pmsi.autogen.txt";
+                string localfic = Rep.Wks + Cst.Fichiers.hospPmsiAutogen;
                 File.Delete(localfic);
                 textFileWriter = new StreamWriter(localfic, false, Encoding.Default);
                 // A single line of 40 zeros keeps the 40-character layout of the generated file
@@ -242,7 +242,6 @@ namespace Quatevia.PIVOINE.SERVICE
             List<InfosRPS> listeInfosFluxRPS = null;
             try
             {
-                listeInfosFluxRPS = new List<InfosRPS>();
                 // The stay number is trimmed on both sides, as in tests 116 and 117, so padding
                 // does not make the three tests match different stays.
                 listeInfosFluxRPS = Moteur.ColListRPS
@@ -434,7 +433,7 @@ namespace Quatevia.PIVOINE.SERVICE
                 if (this.m_FichierHospPmsi.Trim() == string.Empty && File.Exists(this.m_FichierRPS))
                 {
                     Creer_HOSP_PMSI();
-                    this.m_FichierHospPmsi = Rep.Wks + "hosp_pmsi.autogen.txt";
+                    this.m_FichierHospPmsi = Rep.Wks + Cst.Fichiers.hospPmsiAutogen;
                 }
                 else
                 {
@@ -473,7 +472,7 @@ namespace Quatevia.PIVOINE.SERVICE
                 if (this.m_FichierHospPmsi.Trim() == string.Empty && File.Exists(this.m_FichierRPS))
                 {
                     Creer_HOSP_PMSI();
-                    this.m_FichierHospPmsi = Rep.Wks + "hosp_pmsi.autogen.txt";
+                    this.m_FichierHospPmsi = Rep.Wks + Cst.Fichiers.hospPmsiAutogen;
                 }
                 else
                 {

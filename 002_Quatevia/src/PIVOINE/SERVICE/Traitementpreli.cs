@@ -406,8 +406,8 @@ namespace Quatevia.PIVOINE.SERVICE
                 // The lower bound is always the first day of the year, so the window runs from the
                 // start of the year to the end of the chosen quarter. Example: quarter 2 accepts
                 // yyyy0101 to yyyy0630.
-                lBorneInf = Convert.ToInt64(Annee.ToString() + sBorneInf);
-                lBorneSup = Convert.ToInt64(Annee.ToString() + tabBornesSup[iTrimestre - 1]);
+                lBorneInf = Convert.ToInt64(Annee + sBorneInf);
+                lBorneSup = Convert.ToInt64(Annee + tabBornesSup[iTrimestre - 1]);
 
                 // The exit date is stored as day, month and year at positions 116, 118 and 120. It
                 // is rearranged to yyyyMMdd so it compares as a number.
@@ -591,8 +591,8 @@ namespace Quatevia.PIVOINE.SERVICE
                     iTrimestre = 4;
                 else
                     iTrimestre = Convert.ToInt32(Trimestre);
-                lBorneInf = Convert.ToInt64(Annee.ToString() + sBorneInf);
-                lBorneSup = Convert.ToInt64(Annee.ToString() + tabBornesSup[iTrimestre - 1]);
+                lBorneInf = Convert.ToInt64(Annee + sBorneInf);
+                lBorneSup = Convert.ToInt64(Annee + tabBornesSup[iTrimestre - 1]);
 
                 // RPA lines carry the exit date as day, month and year at positions 67, 69 and 71.
                 lDateSortie = Convert.ToInt64(String2Control.Substring(71, 4).Trim() + String2Control.Substring(69, 2).Trim() + String2Control.Substring(67, 2).Trim());

@@ -67,7 +67,7 @@ namespace Quatevia.PIVOINE.SERVICE
 				XmlNode NomParametre = this.m_XMLDoc.SelectSingleNode("/UtileParametres/Parametre[@nom='" + NomParam + "']");
 				if (NomParametre != null) 
 				{
-					return ((XmlNode) NomParametre.Attributes["valeur"]).Value;
+					return NomParametre.Attributes["valeur"].Value;
 				}
 			}
 			return "";
@@ -116,7 +116,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			try 
 			{
-				XmlNode Noeud = (XmlNode)this.m_XMLDoc.SelectSingleNode("/UtileParametres/" + CheminNoeud);
+				XmlNode Noeud = this.m_XMLDoc.SelectSingleNode("/UtileParametres/" + CheminNoeud);
 				if (Noeud == null) return "";
 				if (Noeud.ChildNodes != null) 
 				{
@@ -127,7 +127,7 @@ namespace Quatevia.PIVOINE.SERVICE
 						if (node.InnerText.ToLower() == ValeurCheminNoeud.ToLower())
 						{
 							if (node.Attributes[NomAttributCherche] != null)							
-								return ((XmlNode)node.Attributes[NomAttributCherche]).Value;
+								return node.Attributes[NomAttributCherche].Value;
 						}
 					}
 				}

@@ -29,7 +29,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			IniFile inific;
 			inific = new IniFile(RepTrav + ConfigurationSettings.AppSettings["REP_SYS"] + "pivoine.ini");
-			return inific.IniReadValue("Traitements", "FINESS_GEO").PadRight(9).Substring(0, 9);
+			return inific.IniReadValue(StringConstantes.TRAITEMENTS, "FINESS_GEO").PadRight(9).Substring(0, 9);
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -37,7 +37,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			IniFile inific;
 			inific = new IniFile(RepTrav + ConfigurationSettings.AppSettings["REP_SYS"] + "pivoine.ini");
-			return inific.IniReadValue("Traitements", "FINESS_EJ").PadRight(9).Substring(0, 9);;
+			return inific.IniReadValue(StringConstantes.TRAITEMENTS, "FINESS_EJ").PadRight(9).Substring(0, 9);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -45,7 +45,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			IniFile inific;
 			inific = new IniFile(RepTrav + ConfigurationSettings.AppSettings["REP_SYS"] + "pivoine.ini");
-			return inific.IniReadValue("Traitements", "Annee");
+			return inific.IniReadValue(StringConstantes.TRAITEMENTS, StringConstantes.ANNEE);
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -53,7 +53,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			IniFile inific;
 			inific = new IniFile(RepTrav + ConfigurationSettings.AppSettings["REP_SYS"] + "pivoine.ini");
-			return inific.IniReadValue("Traitements", "Trimestre");
+			return inific.IniReadValue(StringConstantes.TRAITEMENTS, StringConstantes.TRIMESTRE);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -61,7 +61,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			IniFile inific;
 			inific = new IniFile(RepTrav + ConfigurationSettings.AppSettings["REP_SYS"] + "pivoine.ini");
-			return inific.IniReadValue("Traitements", "FINESS");
+			return inific.IniReadValue(StringConstantes.TRAITEMENTS, StringConstantes.FINESS);
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -69,7 +69,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			IniFile inific;
 			inific = new IniFile(RepTrav + ConfigurationSettings.AppSettings["REP_SYS"] + "pivoine.ini");
-			return inific.IniReadValue("Traitements", "RPS");
+			return inific.IniReadValue(StringConstantes.TRAITEMENTS, "RPS");
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -77,7 +77,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			IniFile inific;
 			inific = new IniFile(RepTrav + ConfigurationSettings.AppSettings["REP_SYS"] + "pivoine.ini");
-			return inific.IniReadValue("Traitements", "ANOH");
+			return inific.IniReadValue(StringConstantes.TRAITEMENTS, "ANOH");
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -85,7 +85,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			IniFile inific;
 			inific = new IniFile(RepTrav + ConfigurationSettings.AppSettings["REP_SYS"] + "pivoine.ini");
-			return inific.IniReadValue("Traitements", "HOSPP");
+			return inific.IniReadValue(StringConstantes.TRAITEMENTS, "HOSPP");
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -93,7 +93,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			IniFile inific;
 			inific = new IniFile(RepTrav + ConfigurationSettings.AppSettings["REP_SYS"] + "pivoine.ini");
-			return inific.IniReadValue("Traitements", "RPA");
+			return inific.IniReadValue(StringConstantes.TRAITEMENTS, "RPA");
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -101,7 +101,7 @@ namespace Quatevia.PIVOINE.SERVICE
 		{
 			IniFile inific;
 			inific = new IniFile(RepTrav + ConfigurationSettings.AppSettings["REP_SYS"] + "pivoine.ini");
-			return inific.IniReadValue("Traitements", "Utilisation");
+			return inific.IniReadValue(StringConstantes.TRAITEMENTS, "Utilisation");
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Quatevia.Pmsi.Pivoine.DGF.Metier.Utilite;
+using Quatevia.PIVOINE.SERVICE;
 using System.Windows.Forms;
 
 namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Export
@@ -39,7 +40,7 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Export
 
                 // The version file is added even when no working file matched, so the archive
                 // always holds at least this entry.
-                string sFileVer = Rep.Wks + "sgndatim.ver";
+                string sFileVer = Rep.Wks + Cst.Fichiers.sgndatim;
                 fileExportation.AjoutExport(sFileVer);
                 // GenereExport catches its own errors, shows its own message and returns false.
                 return fileExportation.GenereExport();

@@ -71,7 +71,7 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Formats
             libellesTypeErreur["3"] = "Non Chainé";
             ObjetErreur = objetErreur;
             ErrCod = Coderreur; LibelleErr = Libelle; ValeurErr = Valeur;
-            TypeErreur = libellesTypeErreur[_TypeErreur].ToString(); ;
+            TypeErreur = libellesTypeErreur[_TypeErreur].ToString();
             categorie = _Categorie;
         }
 
@@ -88,7 +88,7 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Formats
             libellesTypeErreur["3"] = "Non Chainé";
 
             ErrCod = Coderreur; LibelleErr = Libelle; ValeurErr = Valeur;
-            TypeErreur = libellesTypeErreur["2"].ToString(); ;
+            TypeErreur = libellesTypeErreur["2"].ToString();
 
             // The object must be assigned before the null checks below, which write "N/A" back
             // into the shared record itself, not into a copy.
@@ -114,7 +114,7 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Formats
             string sLigneErreur = string.Empty;
             char cSep = ';';
             sLigneErreur = sLigneErreur + categorie + cSep;
-            sLigneErreur += "ANO-HOSP" + cSep;
+            sLigneErreur += TypFic + cSep;
             sLigneErreur = sLigneErreur + ErrCod + cSep;
             sLigneErreur = sLigneErreur + LibelleErr + cSep;
             sLigneErreur = sLigneErreur + TypeErreur + cSep;

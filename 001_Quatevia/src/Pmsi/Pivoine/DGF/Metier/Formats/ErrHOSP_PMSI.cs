@@ -90,7 +90,7 @@ namespace Quatevia.Pmsi.Pivoine.DGF.Metier.Formats
             string sLigneErreur = string.Empty;
             char cSep = ';';
             sLigneErreur = sLigneErreur + categorie + cSep;
-            sLigneErreur += "HOSP-PMSI" + cSep;
+            sLigneErreur += TypFic + cSep;
             sLigneErreur = sLigneErreur + ErrCod + cSep;
             sLigneErreur = sLigneErreur + LibelleErr + cSep;
             sLigneErreur = sLigneErreur + TypeErreur + cSep;
