@@ -380,12 +380,12 @@ namespace Quatevia.PIVOINE.SERVICE
 
                 // Rows are written in numeric sequence order. A non-numeric sNumSeqSej makes
                 // int.Parse throw, and the export then stops with a PivoineException.
-                foreach (ANO lstobj in (MoteurPublic.LstANOCurr.OrderBy(e => int.Parse(e.sNumSeqSej))))
+                foreach (ANO anoCourant in (MoteurPublic.LstANOCurr.OrderBy(e => int.Parse(e.sNumSeqSej))))
                 {
-                    SejCourant = Quatevia.Pmsi.PivoineOQN.Metier.Moteur.ColListTRA.Find(h => (h.NoSequence == lstobj.sNumSeqSej)).RPSCorrespondance.NoSej;
+                    SejCourant = Quatevia.Pmsi.PivoineOQN.Metier.Moteur.ColListTRA.Find(h => (h.NoSequence == anoCourant.sNumSeqSej)).RPSCorrespondance.NoSej;
                     // The line is written before the return code is analysed, so a chaining error
                     // never prevents the row from being exported.
-                    swResult.WriteLine(lstobj.EcritANO());
+                    swResult.WriteLine(anoCourant.EcritANO());
                     HPtmp = MoteurPublic.LstHPCurr.Find(g => g.NumSejour == SejCourant.Trim());
                     if (HPtmp != null)
                         AHtmp = MoteurPublic.LstAHCurr.Find(h => h.sID == HPtmp.NumIdentAdminSejour);
@@ -394,7 +394,7 @@ namespace Quatevia.PIVOINE.SERVICE
                     // birth date, 2 the sex, 3 the administrative stay number and 6 the
                     // reference-date delay. Errors on positions 0 to 3 are logged only when an
                     // ANO-HOSP record was found.
-                    switch (lstobj.sCodeRetChainage.Substring(0, 1))
+                    switch (anoCourant.sCodeRetChainage.Substring(0, 1))
                     {
                         case "1":
                             if (AHtmp != null)
@@ -409,7 +409,7 @@ namespace Quatevia.PIVOINE.SERVICE
                                 MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_NSS_3", "No sécurité sociale non conforme suite au contrôle de clé", "N/A", "1", "Chaînage"));
                             break;
                     }
-                    switch (lstobj.sCodeRetChainage.Substring(1, 1))
+                    switch (anoCourant.sCodeRetChainage.Substring(1, 1))
                     {
                         case "1":
                             if (AHtmp != null)
@@ -420,7 +420,7 @@ namespace Quatevia.PIVOINE.SERVICE
                                 MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_DN_2", "Date de naissance manquant (e)(8 fois le caratère X)", AHtmp.DateNaissance, "1", "Chaînage"));
                             break;
                     }
-                    switch (lstobj.sCodeRetChainage.Substring(2, 1))
+                    switch (anoCourant.sCodeRetChainage.Substring(2, 1))
                     {
                         case "1":
                             if (AHtmp != null)
@@ -431,7 +431,7 @@ namespace Quatevia.PIVOINE.SERVICE
                                 MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_S_2", "Sexe manquant (e)(caratère X)", AHtmp.Sexe, "1", "Chaînage"));
                             break;
                     }
-                    switch (lstobj.sCodeRetChainage.Substring(3, 1))
+                    switch (anoCourant.sCodeRetChainage.Substring(3, 1))
                     {
                         case "1":
                             if (AHtmp != null)
@@ -440,7 +440,7 @@ namespace Quatevia.PIVOINE.SERVICE
                     }
                     // Reference-date errors are logged against the RPS stay, not the ANO-HOSP
                     // record, because they come from the stay entry date.
-                    switch (lstobj.sCodeRetChainage.Substring(6, 1))
+                    switch (anoCourant.sCodeRetChainage.Substring(6, 1))
                     {
                         case "1":
                             Quatevia.Pmsi.PivoineOQN.Metier.Formats.fmtRPS fmtRPSTmp = Quatevia.Pmsi.PivoineOQN.Metier.Moteur.ColListRPS.Find(e => e.NoSej.Trim() == SejCourant.Trim());
@@ -671,7 +671,7 @@ namespace Quatevia.PIVOINE.SERVICE
                 foreach (ANO_HOSP curr in ListDblNumadmin)
                 {
 
-                    var ListProbAH = MoteurPublic.LstAHCurr.FindAll(e => e.sID == curr.sID && e.sNumANO == curr.sNumANO).ToList();
+                    var ListProbAH = MoteurPublic.LstAHCurr.FindAll(e => e.sID == curr.sID && e.sNumANO == curr.sNumANO);
 
                     // The copy is taken before the removal below, so the row re-added after the
                     // deletions is not one of the removed instances.
@@ -698,7 +698,7 @@ namespace Quatevia.PIVOINE.SERVICE
 
                 List<string> lstDblNumAdminPatients = ah.ToList();
 
-                List<Quatevia.Pmsi.Pivoine.DGF.Metier.Formats.ANO_HOSP> lstAHProbDbls = MoteurPublic.LstAHCurr.FindAll(e => lstDblNumAdminPatients.Contains(e.sID)).ToList();
+                List<Quatevia.Pmsi.Pivoine.DGF.Metier.Formats.ANO_HOSP> lstAHProbDbls = MoteurPublic.LstAHCurr.FindAll(e => lstDblNumAdminPatients.Contains(e.sID));
                 foreach (Quatevia.Pmsi.Pivoine.DGF.Metier.Formats.ANO_HOSP Ligne in lstAHProbDbls)
                 {
                     // Each conflicting row is logged with error A002 and removed, so neither
@@ -730,7 +730,7 @@ namespace Quatevia.PIVOINE.SERVICE
 
                 List<string> ListDblNumsejour = hp.ToList();
 
-                List<Quatevia.Pmsi.Pivoine.DGF.Metier.Formats.HOSP_PMSI> lstHPProbDbls = MoteurPublic.LstHPCurr.FindAll(e => ListDblNumsejour.Contains(e.NumSejour)).ToList();
+                List<Quatevia.Pmsi.Pivoine.DGF.Metier.Formats.HOSP_PMSI> lstHPProbDbls = MoteurPublic.LstHPCurr.FindAll(e => ListDblNumsejour.Contains(e.NumSejour));
                 foreach (Quatevia.Pmsi.Pivoine.DGF.Metier.Formats.HOSP_PMSI Ligne in lstHPProbDbls)
                 {
                     MoteurPublic.LstErrHPCurr.Add(new ErrHOSP_PMSI(Ligne, "H002", "No de séjour possédant plusieurs No administratifs de séjour", Ligne.NumSejour, "3"));
@@ -774,10 +774,10 @@ namespace Quatevia.PIVOINE.SERVICE
                     RgNaissance = anohosp.RgNaissance
                 };
 
-                List<string> lstSejANOPMSI = JoinedLst.ToList().Select(e => e.sID).Distinct().ToList();
+                List<string> lstSejANOPMSI = JoinedLst.Select(e => e.sID).Distinct().ToList();
 
                 //Signalement des numéros de séjour qui n'apparaissent pas dans les ANO-PMSI
-                var lstHPCurr = MoteurPublic.LstHPCurr.FindAll(j => !lstSejANOPMSI.Contains(j.NumSejour)).ToList();
+                var lstHPCurr = MoteurPublic.LstHPCurr.FindAll(j => !lstSejANOPMSI.Contains(j.NumSejour));
                 foreach (Quatevia.Pmsi.Pivoine.DGF.Metier.Formats.HOSP_PMSI ObjCurr in lstHPCurr)
                 {
                     Quatevia.Pmsi.PivoineOQN.Metier.Formats.fmtRPS RsCurr = Quatevia.Pmsi.PivoineOQN.Metier.Moteur.ColListRPS.Find(g => g.NoSej.Trim() == ObjCurr.NumSejour);
@@ -880,17 +880,17 @@ namespace Quatevia.PIVOINE.SERVICE
                 //Méthode qui construit la liste des ANO (avec des infos provisoires)
                 CreaLstANODef2014();
 
-                foreach (ANO lstobj in (MoteurPublic.LstANOCurr.OrderBy(e => int.Parse(e.sNumSeqSej))))
+                foreach (ANO anoCourant in (MoteurPublic.LstANOCurr.OrderBy(e => int.Parse(e.sNumSeqSej))))
                 {
-                    SejCourant = Quatevia.Pmsi.PivoineOQN.Metier.Moteur.ColListTRA.Find(h => (h.NoSequence == lstobj.sNumSeqSej)).RPSCorrespondance.NoSej;
+                    SejCourant = Quatevia.Pmsi.PivoineOQN.Metier.Moteur.ColListTRA.Find(h => (h.NoSequence == anoCourant.sNumSeqSej)).RPSCorrespondance.NoSej;
                     // Rows are written with EcritANO2014. The return-code analysis below matches
                     // ExporterANO.
-                    swResult.WriteLine(lstobj.EcritANO2014());
+                    swResult.WriteLine(anoCourant.EcritANO2014());
                     HPtmp = MoteurPublic.LstHPCurr.Find(g => g.NumSejour == SejCourant.Trim());
                     if (HPtmp != null)
                         AHtmp = MoteurPublic.LstAHCurr.Find(h => h.sID == HPtmp.NumIdentAdminSejour);
 
-                    switch (lstobj.sCodeRetChainage.Substring(0, 1))
+                    switch (anoCourant.sCodeRetChainage.Substring(0, 1))
                     {
                         case "1":
                             if (AHtmp != null)
@@ -905,7 +905,7 @@ namespace Quatevia.PIVOINE.SERVICE
                                 MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_NSS_3", "No sécurité sociale non conforme suite au contrôle de clé", "N/A", "1", "Chaînage"));
                             break;
                     }
-                    switch (lstobj.sCodeRetChainage.Substring(1, 1))
+                    switch (anoCourant.sCodeRetChainage.Substring(1, 1))
                     {
                         case "1":
                             if (AHtmp != null)
@@ -916,7 +916,7 @@ namespace Quatevia.PIVOINE.SERVICE
                                 MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_DN_2", "Date de naissance manquant (e)(8 fois le caratère X)", AHtmp.DateNaissance, "1", "Chaînage"));
                             break;
                     }
-                    switch (lstobj.sCodeRetChainage.Substring(2, 1))
+                    switch (anoCourant.sCodeRetChainage.Substring(2, 1))
                     {
                         case "1":
                             if (AHtmp != null)
@@ -927,14 +927,14 @@ namespace Quatevia.PIVOINE.SERVICE
                                 MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_S_2", "Sexe manquant (e)(caratère X)", AHtmp.Sexe, "1", "Chaînage"));
                             break;
                     }
-                    switch (lstobj.sCodeRetChainage.Substring(3, 1))
+                    switch (anoCourant.sCodeRetChainage.Substring(3, 1))
                     {
                         case "1":
                             if (AHtmp != null)
                                 MoteurPublic.LstErrAHCurr.Add(new ErrANO_HOSP(AHtmp, "CR_NAS_1", "No administratif de séjour manquant (vide)", AHtmp.sID, "1", "Chaînage"));
                             break;
                     }
-                    switch (lstobj.sCodeRetChainage.Substring(6, 1))
+                    switch (anoCourant.sCodeRetChainage.Substring(6, 1))
                     {
                         case "1":
                             Quatevia.Pmsi.PivoineOQN.Metier.Formats.fmtRPS fmtRPSTmp = Quatevia.Pmsi.PivoineOQN.Metier.Moteur.ColListRPS.Find(e => e.NoSej.Trim() == SejCourant.Trim());
