@@ -82,10 +82,10 @@ namespace Quatevia.Lotas.Service
 
                 #region Séjours sans séjour proche du même patient
 
-                // Despite its name, this list holds the stays to keep: those with no close stay of
-                // the same patient and an entry on or after 01/02/2018. It is intersected with the
-                // valid stays below, so it must be filled before that join.
-                List<string> lstSeqClasstodelete = new List<string>();
+                // This list holds the stays to keep: those with no close stay of the same patient
+                // and an entry on or after 01/02/2018. It is intersected with the valid stays below,
+                // so it must be filled before that join.
+                List<string> lstSejSansSejourProche = new List<string>();
                 foreach (var item in tras_anos)
                 {
                     // On ne garde pas les dates de sortie de séjour avec des dates de sortie de séjour proches
@@ -98,7 +98,7 @@ namespace Quatevia.Lotas.Service
                                  ).Count() == 0)
                     {
                         if (item.DateEntreeSejour >= DateDebut)
-                            lstSeqClasstodelete.Add(item.NoSejour);
+                            lstSejSansSejourProche.Add(item.NoSejour);
                     }
                 }
 
@@ -119,7 +119,7 @@ namespace Quatevia.Lotas.Service
                 // A stay becomes eligible only if it is both valid and free of close stays.
                 // Distinct is needed because one NoSejour can appear on several rows.
                 var lstNorssRes = (from a in tras_anos_valides
-                                   join b in lstSeqClasstodelete on a.NoSejour equals b
+                                   join b in lstSejSansSejourProche on a.NoSejour equals b
                                    select new { NUM = b }).Select(o => o.NUM).Distinct().ToArray();
                 // The join keeps every row of tras_anos for an eligible stay, not just one per
                 // stay, so later joins can multiply rows when a NoSejour repeats in the
@@ -439,12 +439,10 @@ namespace Quatevia.Lotas.Service
                 var lstEchPrincipale = strat.GetEchantillon(dpaPrincipal);
                 var lstEchReserve = strat.GetEchantillon(dpaReserve);
                 #endregion
-                var lstTasPrincipale = new List<TraAno>();
-                var lstTasReserve = new List<TraAno>();
                 // GenerateTasFor is called with the sample's own count, so it reorders the whole
                 // sample rather than shrinking it.
-                lstTasPrincipale = GenerateTasFor(lstEchPrincipale, lstEchPrincipale.Count);
-                lstTasReserve = GenerateTasFor(lstEchReserve, lstEchReserve.Count);
+                var lstTasPrincipale = GenerateTasFor(lstEchPrincipale, lstEchPrincipale.Count);
+                var lstTasReserve = GenerateTasFor(lstEchReserve, lstEchReserve.Count);
                 Totaldossier = tras_anos.Select(o => o.NoSejour).Distinct().Count();
                 Totaldossierelligible = tras_anos_STR.Select(o => o.NoSejour).Distinct().Count();
 
@@ -874,12 +872,12 @@ namespace Quatevia.Lotas.Service
                                                               NoPatient = b.NumPatient,
                                                               CodeRetour = b.CodeRetour
                                                           };
-                                var nbTot_Dos = tras_anos_jointure2.ToArray();
-                                List<string> sej_clasttot = new List<string>();
-                                foreach (var item in nbTot_Dos)
+                                var tras_anos_tot = tras_anos_jointure2.ToArray();
+                                List<string> lstSejSansSejourProche = new List<string>();
+                                foreach (var item in tras_anos_tot)
                                 {
                                     // On ne garde pas les dates de sortie de séjour avec des dates de sortie de séjour proches
-                                    if (nbTot_Dos.Where(c =>
+                                    if (tras_anos_tot.Where(c =>
                                                     (c.NoPatient == item.NoPatient
                                                      && !(c.DateSortieSejour == item.DateSortieSejour && c.DateEntreeSejour == item.DateEntreeSejour)
                                                      && ((item.DateEntreeSejour.Subtract(c.DateSortieSejour).TotalDays <= 30 && c.DateEntreeSejour <= item.DateEntreeSejour)
@@ -888,21 +886,21 @@ namespace Quatevia.Lotas.Service
                                                  ).Count() == 0)
                                     {
                                         if (item.DateEntreeSejour >= DateTime.ParseExact("01/02/2018", UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER))
-                                            sej_clasttot.Add(item.NoSejour);
+                                            lstSejSansSejourProche.Add(item.NoSejour);
                                     }
                                 }
-                                var qnbTot_Dos = nbTot_Dos.Where(ano => ano.CodeRetour == "000000000" && ano.DateEntreeSejour >= DateTime.ParseExact("01/02/2018", UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER) && ano.DateSortieSejour <= DateTime.ParseExact("30/11/2018", UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER) && ano.DureeSejour >= 8);
+                                var tras_anos_valides = tras_anos_tot.Where(ano => ano.CodeRetour == "000000000" && ano.DateEntreeSejour >= DateTime.ParseExact("01/02/2018", UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER) && ano.DateSortieSejour <= DateTime.ParseExact("30/11/2018", UtilsLoTas.DATE_FORMAT, UtilsLoTas.DATE_PROVIDER) && ano.DureeSejour >= 8);
               
-                                double nbTot_Dos2 = Convert.ToDouble(rapss.Select(o => o.NumSejour).Distinct().Count());
+                                double nbTot_dosElligible = Convert.ToDouble(rapss.Select(o => o.NumSejour).Distinct().Count());
 
-                                var lstNorssRes = (from a in qnbTot_Dos
-                                                   join b in sej_clasttot on a.NoSejour equals b
+                                var lstNorssRes = (from a in tras_anos_valides
+                                                   join b in lstSejSansSejourProche on a.NoSejour equals b
                                                    select new
                                                    {
                                                        NUM = b
                                                    }).Select(o => o.NUM).Distinct().ToArray();
 
-                                var tras_anos_elligibles = from a in nbTot_Dos
+                                var tras_anos_elligibles = from a in tras_anos_tot
                                                            join b in lstNorssRes on a.NoSejour equals b
                                                            select a;
 
@@ -945,7 +943,7 @@ namespace Quatevia.Lotas.Service
                                                      DEST = b.DEST,
                                                      GHPC = b.GHPC
                                                  };
-                                var tras_anos3 = (from a in nbTot_Dos
+                                var tras_anos3 = (from a in tras_anos_tot
                                                   join b in tras_anos2 on a.NoSejour equals b.NOSEJ
                                                   where b.AGE >= 18
                                                   select new
@@ -1162,16 +1160,16 @@ namespace Quatevia.Lotas.Service
                                 tras_anos_STR.AddRange(lof_tras_anos3_ehpa);
                                 tras_anos_STR.AddRange(lof_tras_anos3_cas_ehpa);
 
-                                if (nbTot_Dos2 == 0)
-                                    nbTot_Dos2 = 1;
-                                StratesHAD strat = new StratesHAD(tras_anos_STR, nbTot_dosObste / nbTot_Dos2);
+                                if (nbTot_dosElligible == 0)
+                                    nbTot_dosElligible = 1;
+                                StratesHAD strat = new StratesHAD(tras_anos_STR, nbTot_dosObste / nbTot_dosElligible);
                                 var lstEchPrincipale = strat.GetEchantillon(dpaPrincipal);
                                 var lstEchReserve = strat.GetEchantillon(dpaReserve);
                                 // The reordered results are discarded. Only the totals are written
                                 // out.
                                 GenerateTasFor(lstEchPrincipale, lstEchPrincipale.Count);
                                 GenerateTasFor(lstEchReserve, lstEchReserve.Count);
-                                Totaldossier = nbTot_Dos.Select(o => o.NoSejour).Distinct().Count();
+                                Totaldossier = tras_anos_tot.Select(o => o.NoSejour).Distinct().Count();
                                 Totaldossierelligible = tras_anos_STR.Select(o => o.NoSejour).Distinct().Count();
 
                                 sw.WriteLine(sfinessGEO + ";" + Totaldossier + ";" + Totaldossierelligible);
@@ -1217,7 +1215,7 @@ namespace Quatevia.Lotas.Service
 
             List<TraAno> newList = new List<TraAno>();
             List<int> lstTas = UtilsLoTas.TAS(taille_echan, lof.Count).ToList();
-            newList.AddRange(lstTas.Select(i => lof[i]).ToList());
+            newList.AddRange(lstTas.Select(i => lof[i]));
             return newList;
         }
     }

@@ -186,7 +186,7 @@ namespace Quatevia.Lotas.Service
 
             List<int> ligne_tas = UtilsLoTas.TAS(taille_echan, lof.Count).ToList();
 
-            lof_retour.AddRange(ligne_tas.Select(i => lof[i]).ToList());
+            lof_retour.AddRange(ligne_tas.Select(i => lof[i]));
             foreach (var item in lof_retour)
             {
                 // List.Remove drops the first equal item. The drawn stays therefore leave the

@@ -44,7 +44,7 @@ namespace Quatevia.Lotas.Service
                 // it for each stay.
                 if (bEchantillonprinc) TypeListe = "p"; else TypeListe = "r";
 
-                TraAno RSSAleatoire = new TraAno();
+                TraAno RSSAleatoire;
                 foreach (TraAno eltList in listEchantillon)
                 {
                     RSSAleatoire = eltList;
@@ -56,7 +56,6 @@ namespace Quatevia.Lotas.Service
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message, ex.InnerException);
                 throw ex;
             }
         }
@@ -69,7 +68,6 @@ namespace Quatevia.Lotas.Service
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message, ex.InnerException);
                 throw ex;
             }
         }

@@ -107,23 +107,23 @@ namespace Quatevia.Lotas.Service
                 ImporterSrv iFichier = new ImporterSrv();
                 iFichier.RepTrav = this.RepertoireTmp;
                 
-                int Per = Periode;
-                string Periodes = string.Empty;
+                int PeriodeDemandee = Periode;
+                string MessagesErreur = string.Empty;
 
                 // The search always starts at period 12 and works down toward the requested
                 // period, so the most recent validated archive wins. Each failure message is
-                // appended to Periodes for the final error report.
+                // appended to MessagesErreur for the final error report.
                 Periode = 12;
                 var pathbackup = iFichier.RecupereFichierValiderEPmsi(Finess, Annee, Periode, StatutEtablissement, "had", RepertoireSauvegardeArchive);
-                if (pathbackup.StartsWith("Erreur:")) Periodes = pathbackup;
+                if (pathbackup.StartsWith("Erreur:")) MessagesErreur = pathbackup;
 
                 // Stops once an archive path is found or the requested period is reached. A
                 // requested period of 12 or more means only period 12 is tried.
-                while (Periode > Per && (String.IsNullOrEmpty(pathbackup) || pathbackup.StartsWith("Erreur:")))
+                while (Periode > PeriodeDemandee && (String.IsNullOrEmpty(pathbackup) || pathbackup.StartsWith("Erreur:")))
                 {
                     Periode--;
                     pathbackup = iFichier.RecupereFichierValiderEPmsi(Finess, Annee, Periode, StatutEtablissement, "had", RepertoireSauvegardeArchive);
-                    if (pathbackup.StartsWith("Erreur:")) Periodes += pathbackup;
+                    if (pathbackup.StartsWith("Erreur:")) MessagesErreur += pathbackup;
                 }
 
                 Periode0 periode0 = new Periode0();
@@ -135,11 +135,11 @@ namespace Quatevia.Lotas.Service
                     {
                         pathbackup = iFichier.RecupereFichierValiderEPmsi(Finess, Annee, 0, StatutEtablissement, "had", RepertoireSauvegardeArchive);
                         Periode = 0;
-                        if (pathbackup.StartsWith("Erreur:")) Periodes += pathbackup;
+                        if (pathbackup.StartsWith("Erreur:")) MessagesErreur += pathbackup;
                         if (String.IsNullOrEmpty(pathbackup) || pathbackup.StartsWith("Erreur:"))
                         {
                             System.Windows.Forms.MessageBox.Show("Aucune archive année 2017 exploitable n'a été trouvée !", "Information", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
-                            System.Windows.Forms.MessageBox.Show("TraitementFichier_Finess:" + Finess + "-Annee:" + Annee + "-Periode:" + Periode + System.Environment.NewLine + Periodes, "Erreur", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                            System.Windows.Forms.MessageBox.Show("TraitementFichier_Finess:" + Finess + "-Annee:" + Annee + "-Periode:" + Periode + System.Environment.NewLine + MessagesErreur, "Erreur", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                             return false;
                         }
                     }
@@ -147,9 +147,9 @@ namespace Quatevia.Lotas.Service
 
                 if (String.IsNullOrEmpty(pathbackup) || pathbackup.StartsWith("Erreur:"))
                 {
-                    System.Windows.Forms.MessageBox.Show("TraitementFichier_Finess:" + Finess + "-Annee:" + Annee + "-Periode:" + Periode + System.Environment.NewLine + Periodes, "Erreur", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    System.Windows.Forms.MessageBox.Show("TraitementFichier_Finess:" + Finess + "-Annee:" + Annee + "-Periode:" + Periode + System.Environment.NewLine + MessagesErreur, "Erreur", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 
-                    LogManager.trace("Fin du traitement des fichier Rsa pour Lotas : " + Periodes);
+                    LogManager.trace("Fin du traitement des fichier Rsa pour Lotas : " + MessagesErreur);
                     return false;
                 }
 

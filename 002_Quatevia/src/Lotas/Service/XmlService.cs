@@ -154,7 +154,6 @@ namespace Quatevia.Lotas.Service
             }
             catch (Exception ex)
             {
-                new Exception(ex.Message, ex.InnerException);
                 throw ex;
             }
             finally
@@ -271,7 +270,7 @@ namespace Quatevia.Lotas.Service
                         // stored in the JSON.
                         istwriter.WriteLine(String.Format("{0}\tP\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}", infos.NTas, FinessGeo,
                             infos.NoSejourAdministratif, (infos.OBSTE ? "OBSTE" : "AUTRE"), infos.Sexe.ToUpper(),
-                            String.Format("{0}", infos.Age), String.Format("{0}", infos.DateEntreeSejour.ToString(UtilsLoTas.DATE_FORMAT)),
+                            infos.Age, infos.DateEntreeSejour.ToString(UtilsLoTas.DATE_FORMAT),
                             String.Format("{0}\t{1}", infos.ModeEntree, infos.Provenance), infos.DateSortieSejour.ToString(UtilsLoTas.DATE_FORMAT),
                             String.Format("{0}\t{1}", infos.ModeSortie, infos.Destination), infos.GHPC));
                     }
@@ -287,7 +286,7 @@ namespace Quatevia.Lotas.Service
 
                         istwriter.WriteLine(String.Format("{0}\tR\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}", infos.NTas, FinessGeo,
                             infos.NoSejourAdministratif, (infos.OBSTE ? "OBSTE" : "AUTRE"), infos.Sexe.ToUpper(),
-                            String.Format("{0}", infos.Age), String.Format("{0}", infos.DateEntreeSejour.ToString(UtilsLoTas.DATE_FORMAT)),
+                            infos.Age, infos.DateEntreeSejour.ToString(UtilsLoTas.DATE_FORMAT),
                             String.Format("{0}\t{1}", infos.ModeEntree, infos.Provenance), infos.DateSortieSejour.ToString(UtilsLoTas.DATE_FORMAT),
                             String.Format("{0}\t{1}", infos.ModeSortie, infos.Destination), infos.GHPC));
                     }
