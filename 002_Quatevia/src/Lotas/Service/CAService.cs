@@ -268,21 +268,21 @@ namespace Quatevia.Lotas.Service
                     }
                     string[] files = Directory.GetFiles("Y:\\lotas\\datain\\mco", ffiness + "*");
                     if (files.Count() == 0 || files.Count() > 4) files = Directory.GetFiles("Y:\\lotas\\datain\\mco", sfinessGeo + "*");
-                    bool fichierrsatrouverTrouver = false;
-                    bool fichieranotrouverTrouver = false;
+                    bool fichierRsaTrouve = false;
+                    bool fichierAnoTrouve = false;
                     foreach (string file in files)
                     {
-                        if (!fichieranotrouverTrouver && file.EndsWith(".ano"))
+                        if (!fichierAnoTrouve && file.EndsWith(".ano"))
                         {
                             Properties.Settings.Default.fichierANO = file;
-                            fichieranotrouverTrouver = true;
+                            fichierAnoTrouve = true;
                         }
-                        if (!fichierrsatrouverTrouver && file.EndsWith(".rsa"))
+                        if (!fichierRsaTrouve && file.EndsWith(".rsa"))
                         {
                             Properties.Settings.Default.fichierRSA = file;
-                            fichierrsatrouverTrouver = true;
+                            fichierRsaTrouve = true;
                         }
-                        if (fichierrsatrouverTrouver & fichieranotrouverTrouver)
+                        if (fichierRsaTrouve & fichierAnoTrouve)
                         {
                             var listRsa225 = File.ReadAllLines(Properties.Settings.Default.fichierRSA, Encoding.Default)
                                 .Select(lignersa => Rsa225.ParseLigneRSA(sfiness_geo_ref, lignersa)).OfType<Rsa225>().ToArray();
@@ -375,8 +375,8 @@ namespace Quatevia.Lotas.Service
                             FileInfo myFileInfo = new FileInfo(file);
                             swResult.WriteLine(sfinessGeo + "\t" + Count_Ghm_elligible.ToString());
                             Console.WriteLine(sfinessGeo + "\t" + Count_Ghm_elligible.ToString());
-                            fichieranotrouverTrouver = false;
-                            fichierrsatrouverTrouver = false;
+                            fichierAnoTrouve = false;
+                            fichierRsaTrouve = false;
                         }
                     }
                 }
