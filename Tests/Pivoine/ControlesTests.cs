@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests.Pivoine
 {
     /// <summary>
-    /// The rules the RPS jobs rest on: the preliminary checks and their codes, the period bounds,
+    /// The rules the RPS processing rests on: the preliminary checks and their codes, the period bounds,
     /// the format checks, the chaining return codes and duplicates, and tests 115 to 117.
     /// </summary>
     public class ControlesTests
